@@ -10,13 +10,13 @@ public sealed class DataBuilder : TypeModel {
         typeof(Data.GameData),
         typeof(Data.Root)
     };
-    protected internal override void Serialize(int key, object value, ProtoWriter writer) {
+    protected override void Serialize(int key, object value, ProtoWriter writer) {
         switch (key) {
             case 0: Write((Data.GameData)value, writer); break;
             case 1: Write((Data.Root)value, writer); break;
         }
     }
-    protected internal override object Deserialize(int key, object value, ProtoReader source) {
+    protected override object Deserialize(int key, object value, ProtoReader source) {
         switch (key) {
             case 0: return Read((Data.GameData)value, source);
             case 1: return Read((Data.Root)value, source);

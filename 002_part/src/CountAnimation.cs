@@ -16,7 +16,7 @@ public class CountAnimation : MonoBehaviour {
 
 	public tk2dTextMesh text;
 
-	public Sequence Do (int target, float durationSec)
+	public Sequence Do (int target, float durationSec = 0.5f)
 	{
 		// The tween ID is built from the instance ID, so a new count completes the previous one on
 		// this object instead of running alongside it.

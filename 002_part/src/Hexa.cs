@@ -1,8 +1,6 @@
 using PriveLio;
-using PriveLio.Context;
 using PriveLio.Diagnostics;
 using BMCommon;
-using DataBuilder;
 using Holoville.HOTween;
 using System;
 using System.Collections;

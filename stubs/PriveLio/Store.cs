@@ -1,0 +1,71 @@
+// Stand-in for PriveLio's store (in-app billing): nothing can be bought here, so every purchase answers unpaid.
+using System;
+
+namespace PriveLio
+{
+    public class ShopItem
+    {
+        public class Package
+        {
+            public string itemId;
+            public int count;
+            public Package(string itemId, int count) { this.itemId = itemId; this.count = count; }
+        }
+
+        public string id;
+        public bool consumable;
+        public Package[] rewards;
+        string priceId;
+
+        public ShopItem(string id, bool consumable, string priceId, params Package[] rewards)
+        {
+            this.id = id; this.consumable = consumable; this.priceId = priceId; this.rewards = rewards;
+        }
+
+        public string GetPriceID() { return priceId; }
+    }
+}
+
+namespace PriveLio.Store
+{
+    public class UncleBill
+    {
+        // Test switch: only a test sets it; then purchases answer paid and restore returns the non-consumables.
+        public static bool TestAnswerPaid;
+
+        static readonly ShopItem[] catalogue =
+        {
+            new ShopItem("adfree", false, "com.privelio.hexa.adfree", new ShopItem.Package("adfree", 1)),
+        };
+
+        public PlatformContext.StoreType storeType = PlatformContext.StoreType.GoogleStore;
+
+        public ShopItem GetShopItemByID(string id)
+        {
+            ShopItem item = Array.Find(catalogue, s => s.id == id);
+            Console.WriteLine("[store] GetShopItemByID " + id + " -> " + (item == null ? "none" : item.GetPriceID()));
+            return item;
+        }
+
+        public static void AskForBuy(string priceId, bool consumable, Action<bool> callback)
+        {
+            bool paid = TestAnswerPaid;
+            Console.WriteLine("[store] AskForBuy " + priceId + " -> " + (paid ? "paid" : "unpaid"));
+            if (callback != null) callback(paid);
+        }
+
+        public static void RestoreAllPurchases(Action<string[]> callback)
+        {
+            string[] items = TestAnswerPaid
+                ? Array.ConvertAll(Array.FindAll(catalogue, s => !s.consumable), s => s.id)
+                : new string[0];
+            Console.WriteLine("[store] RestoreAllPurchases -> [" + string.Join(",", items) + "]");
+            if (callback != null) callback(items);
+        }
+
+        public static void OpenStore()
+        {
+            Console.WriteLine("[store] open store page");
+        }
+    }
+}
