@@ -190,6 +190,7 @@ public static class SceneBuilder
         if (method.StartsWith("OnToggle"))
         {
             var toggle = go.AddComponent<tk2dUIToggleButton>();
+            toggle.IsOn = true;   // as the prefabs hold them: settings start on
             toggle.SendMessageTarget = target;
             toggle.SendMessageOnToggleMethodName = method;
         }

@@ -43,8 +43,13 @@ public static class BMGDPR
         "AT", "BE", "BG", "HR", "CY", "CZ", "DK", "EE", "FI", "FR", "DE", "GR", "HU", "IE", "IT", "LV", "LT", "LU",
         "MT", "NL", "PL", "PT", "RO", "SK", "SI", "ES", "SE", "IS", "LI", "NO", "GB" };
 
+    // The machine's region: the locale's territory (LC_ALL or LANG, e.g. de_DE.UTF-8), else the current culture's.
     public static bool IsEU()
     {
+        string locale = Environment.GetEnvironmentVariable("LC_ALL");
+        if (string.IsNullOrEmpty(locale)) locale = Environment.GetEnvironmentVariable("LANG") ?? "";
+        int i = locale.IndexOf('_');
+        if (i >= 0 && locale.Length >= i + 3) return eu.Contains(locale.Substring(i + 1, 2).ToUpperInvariant());
         try { return eu.Contains(RegionInfo.CurrentRegion.TwoLetterISORegionName.ToUpperInvariant()); }
         catch (Exception) { return false; }
     }

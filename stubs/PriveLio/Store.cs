@@ -56,10 +56,11 @@ namespace PriveLio.Store
 
         public static void RestoreAllPurchases(Action<string[]> callback)
         {
+            // Nothing bought answers null: the callers read null as "nothing to restore".
             string[] items = TestAnswerPaid
                 ? Array.ConvertAll(Array.FindAll(catalogue, s => !s.consumable), s => s.id)
-                : new string[0];
-            Console.WriteLine("[store] RestoreAllPurchases -> [" + string.Join(",", items) + "]");
+                : null;
+            Console.WriteLine("[store] RestoreAllPurchases -> " + (items == null ? "nothing" : "[" + string.Join(",", items) + "]"));
             if (callback != null) callback(items);
         }
 
