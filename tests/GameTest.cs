@@ -19,6 +19,7 @@ public abstract class GameTest : IDisposable
     {
         Environment.SetEnvironmentVariable("HEXA_PREFS", prefsPath);
         Console.SetOut(log);
+        Engine.Reset();
     }
 
     public void Dispose()
