@@ -20,10 +20,12 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("HEXA_PREFS", prefsPath);
         Console.SetOut(log);
         Engine.Reset();
+        Engine.ThrowOnError = true;   // an exception in the game fails the test
     }
 
     public void Dispose()
     {
+        Engine.ThrowOnError = false;
         Engine.Reset();
         Console.SetOut(console);
         File.Delete(prefsPath);

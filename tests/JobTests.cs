@@ -6,13 +6,10 @@ using UnityEngine;
 using Xunit;
 
 // One test per job of shared/JOBS.md, through the scene the start builds.
-public class JobTests : GameTest, IDisposable
+public class JobTests : GameTest
 {
     // Nothing fits after an upright T3_2 on tile 0 (no 1x5 run, no 3x3 hole, no full line); the densest 4x4 is x 2-5, y 0-3.
     static readonly string[] Stuck = { "...o..o.", "..o..o..", "..o..o..", "..o..o..", "..o..o..", "..o..o..", "..o..o..", "..o..o.." };
-
-    public JobTests() { Engine.ThrowOnError = true; }   // an exception in the game fails the test
-    void IDisposable.Dispose() { Engine.ThrowOnError = false; Dispose(); }
 
     // A board picture, top row first ('.' empty, 'o' block, '*' block with a star); missing top rows are empty.
     static int[][] Pic(params string[] rows) => Enumerable.Range(0, 64).Select(i =>
