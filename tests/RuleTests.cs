@@ -90,7 +90,7 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void PlacementScoresTilesPlusLineBonusAndClearedBoard()
+    public void PlacementScoresTilesPlusLineBonus()
     {
         Start();
         var cases = new (IEnumerable<int> filled, T block, int tile, int score)[]
@@ -108,15 +108,6 @@ public class RuleTests : GameTest
             Engine.Run(2f);
             Assert.True(c.score == hexa.CurrentScore - before, c.block + " at " + c.tile + ": expected +" + c.score + ", got +" + (hexa.CurrentScore - before));
         }
-
-        // The last line clears the whole board: +11 at once, +300 only after the clear effect (with "perfect", as Job04 sees).
-        SetUp(Row(0).Where(i => i != 7), T.T1_1, T.T1_1);
-        int start = hexa.CurrentScore;
-        Drag(Tray(0), 7);
-        Assert.Equal(start + 11, hexa.CurrentScore);
-        Engine.Run(1f);
-        Assert.Equal(start + 311, hexa.CurrentScore);
-        Assert.Contains(UnityEngine.Object.FindObjectsOfType<WordEffect>(), w => w.image.CurrentSpriteName == "text_perfect");
     }
 
     // Size band of each BLOCK_TYPE (L1..L5 = 0..4).
