@@ -252,20 +252,24 @@ public class RuleTests : GameTest
     [Fact]
     public void ContinueIsOfferedFromScore100WhenNotUsed()
     {
-        // (score before the last placement, continue used, continue offered); the placement adds 1 and leaves a 3x3 that fits nowhere.
-        foreach (var (score, used, offered) in new[] { (99, false, true), (98, false, false), (99, true, false) })
+        // (score before the last placement, continue used, online, continue offered); the placement adds 1 and leaves a
+        // 3x3 that fits nowhere. Offline the offer is skipped.
+        foreach (var (score, used, online, offered) in new[] { (99, false, true, true), (98, false, true, false), (99, true, true, false), (99, false, false, false) })
         {
             Start();
+            Application.internetReachability = online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
             SetUp(No3x3, T.T1_1, T.T9_1);
             hexa.UpdateScore(score);
             Record.didContinued = used;
             Drag(Tray(0), 0);
             Engine.Run(2f);
-            Assert.True(offered == Open("ContinuePopup"), score + 1 + (used ? " used" : "") + ": continue popup " + Open("ContinuePopup"));
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            string which = score + 1 + (used ? " used" : "") + (online ? "" : " offline");
+            Assert.True(offered == Open("ContinuePopup"), which + ": continue popup " + Open("ContinuePopup"));
             if (!offered)
             {
                 Engine.Run(7f);
-                Assert.True(Open("ResultPopup") && !Open("ContinuePopup"), score + 1 + (used ? " used" : "") + ": no result popup");
+                Assert.True(Open("ResultPopup") && !Open("ContinuePopup"), which + ": no result popup");
             }
         }
     }

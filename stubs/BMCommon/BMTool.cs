@@ -8,12 +8,11 @@ public struct Point
 {
     public int x, y;
     public Point(int x, int y) { this.x = x; this.y = y; }
-    public override string ToString() { return "(" + x + ", " + y + ")"; }
 }
 
 namespace BMCommon
 {
-    public enum LineOffset { Centered, Inside, Outside }
+    public enum LineOffset { Centered }
 
     public static class BMTool
     {
@@ -43,14 +42,14 @@ namespace BMCommon
         }
 
         // Outline of the union of cells (size blockScale, centred on x*blockScale, y*blockScale), moved out by border:
-        // one quad of lineWidth per straight run of boundary, u along the run (uvScale per world unit), square corners.
-        // round is ignored; the second LineOffset (holes) is treated like the first.
+        // one quad of lineWidth per straight run of boundary, square corners.
+        // round, uvScale and the LineOffsets (only Centered exists) are ignored.
         public static Mesh CreateBoundMeshFromBlocks(Point[] blocks, float blockScale, float border, float round, float lineWidth,
             float uvScale, LineOffset offset, LineOffset holeOffset)
         {
             var cells = new HashSet<(int, int)>();
             if (blocks != null) foreach (var p in blocks) cells.Add((p.x, p.y));
-            var b = new Builder(lineWidth, uvScale, Center(border, lineWidth, offset));
+            var b = new Builder(lineWidth, border);
             // each run: walk along direction d on the side of normal n of the cells
             (int dx, int dy, int nx, int ny)[] sides = { (1, 0, 0, -1), (1, 0, 0, 1), (0, 1, -1, 0), (0, 1, 1, 0) };
             foreach (var s in sides)
@@ -72,7 +71,7 @@ namespace BMCommon
 
         public static Mesh CreateBoundMeshFromRect(Rect rect, float lineWidth, float round, float uvScale, LineOffset offset)
         {
-            var b = new Builder(lineWidth, uvScale, Center(0f, lineWidth, offset));
+            var b = new Builder(lineWidth, 0f);
             Vector2 p0 = new Vector2(rect.xMin, rect.yMin), p1 = new Vector2(rect.xMax, rect.yMin),
                 p2 = new Vector2(rect.xMax, rect.yMax), p3 = new Vector2(rect.xMin, rect.yMax);
             b.Run(p0, p1, new Vector2(0, -1), true, true);
@@ -87,19 +86,11 @@ namespace BMCommon
             return cells.Contains((x, y)) && !cells.Contains((x + nx, y + ny));
         }
 
-        // Distance of the line's centre outward from the edge.
-        static float Center(float border, float w, LineOffset o)
-        {
-            return border + (o == LineOffset.Inside ? -w / 2f : o == LineOffset.Outside ? w / 2f : 0f);
-        }
-
         class Builder
         {
             readonly List<Vector3> v = new List<Vector3>();
-            readonly List<Vector2> uv = new List<Vector2>();
-            readonly List<int> tri = new List<int>();
-            readonly float w, uvScale, c;
-            public Builder(float w, float uvScale, float c) { this.w = w; this.uvScale = uvScale; this.c = c; }
+            readonly float w, c;
+            public Builder(float w, float c) { this.w = w; this.c = c; }
 
             public void Run(Vector2 from, Vector2 to, Vector2 n, bool convexFrom, bool convexTo)
             {
@@ -108,11 +99,7 @@ namespace BMCommon
                 from -= d * (convexFrom ? c + w / 2f : w / 2f - c);
                 to += d * (convexTo ? c + w / 2f : w / 2f - c);
                 Vector2 inner = n * (c - w / 2f), outer = n * (c + w / 2f);
-                float u = (len + (convexFrom ? c + w / 2f : w / 2f - c) + (convexTo ? c + w / 2f : w / 2f - c)) * uvScale;
-                int i = v.Count;
                 V(from + inner); V(from + outer); V(to + outer); V(to + inner);
-                uv.Add(new Vector2(0, 0)); uv.Add(new Vector2(0, 1)); uv.Add(new Vector2(u, 1)); uv.Add(new Vector2(u, 0));
-                tri.AddRange(new[] { i, i + 1, i + 2, i, i + 2, i + 3 });
             }
 
             void V(Vector2 p) { v.Add(new Vector3(p.x, p.y, 0f)); }
@@ -121,8 +108,6 @@ namespace BMCommon
             {
                 var m = new Mesh();
                 m.vertices = v.ToArray();
-                m.uv = uv.ToArray();
-                m.triangles = tri.ToArray();
                 m.RecalculateBounds();
                 return m;
             }

@@ -54,20 +54,17 @@ public static class Scene
         EnsureDriver();
     }
 
-    public static void EnterScene(IGameScene scene, object param = null)
+    public static void EnterScene(IGameScene scene)
     {
         EnsureDriver();
         IGameScene prev = current;
         current = scene;
         if (prev != null) prev.OnLeaveScene();
         scene.DoDataExchange();
-        scene.OnEnterScene(param);
+        scene.OnEnterScene(null);
     }
 
-    public static IGameScene CurrentScene { get { return current; } }
-
     public static void ShowPopup(string name) { ShowPopup(name, null, null); }
-    public static void ShowPopup(string name, object param) { ShowPopup(name, param, null); }
 
     // Builds the popup on first use, moves it 1 unit nearer the camera per popup already open, activates it,
     // pushes it and calls OnEnterPopup(param).

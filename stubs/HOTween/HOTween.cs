@@ -8,18 +8,16 @@ namespace Holoville.HOTween
     public enum EaseType
     {
         Linear,
-        EaseInSine, EaseOutSine, EaseInOutSine,
-        EaseInQuad, EaseOutQuad, EaseInOutQuad,
-        EaseInCubic, EaseOutCubic, EaseInOutCubic,
-        EaseInQuart, EaseOutQuart, EaseInOutQuart,
-        EaseInQuint, EaseOutQuint, EaseInOutQuint,
-        EaseInBack, EaseOutBack, EaseInOutBack,
-        EaseInElastic, EaseOutElastic, EaseInOutElastic,
+        EaseOutQuad = 5,
+        EaseOutCubic = 8,
+        EaseOutQuart = 11,
+        EaseOutBack = 17, EaseInOutBack,
+        EaseOutElastic = 20,
     }
 
     public enum LoopType { Restart, Yoyo }
 
-    public enum PathType { Linear, Curved }
+    public enum PathType { Curved = 1 }
 
     public static class HOTween
     {
@@ -112,10 +110,7 @@ namespace Holoville.HOTween
         public static int Complete(int intId) => DoComplete(c => c.hasIntId && c.intId == intId);
         public static int Complete(string id) => DoComplete(c => id != null && c.id == id);
         public static int Complete(object target) => DoComplete(c => target != null && c.Target == target);
-        public static int Kill(int intId) => DoKill(c => c.hasIntId && c.intId == intId);
         public static int Kill(string id) => DoKill(c => id != null && c.id == id);
-        public static int Kill(object target) => DoKill(c => target != null && c.Target == target);
-        public static int Kill() => DoKill(c => true);
     }
 
     // The hidden "HOTween" object's behaviour: advances every running tween each frame.

@@ -123,8 +123,6 @@ namespace Holoville.HOTween
             {
                 case EaseType.Linear: return t;
                 case EaseType.EaseOutElastic: return OutElastic(t, p);
-                case EaseType.EaseInElastic: return 1 - OutElastic(1 - t, p);
-                case EaseType.EaseInOutElastic: return t < 0.5f ? (1 - OutElastic(1 - 2 * t, p)) / 2 : (1 + OutElastic(2 * t - 1, p)) / 2;
                 case EaseType.EaseInOutBack:
                     float s = (float.IsNaN(p) ? BackS : p) * 1.525f;
                     return t < 0.5f ? In(2 * t, 5, s) / 2 : 1 - In(2 - 2 * t, 5, s) / 2;

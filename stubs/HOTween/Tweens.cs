@@ -6,16 +6,9 @@ using Holoville.HOTween.Core;
 
 namespace Holoville.HOTween
 {
-    public interface IHOTweenComponent
-    {
-        bool isComplete { get; }
-        void Kill();
-        void Complete();
-        void Play();
-        IEnumerator WaitForCompletion();
-    }
+    public interface IHOTweenComponent { }
 
-    // Shared clock: position p runs from 0 over delay + loops * duration; cycles restart or yoyo.
+    // Shared clock: position p runs from 0 over loops * duration; cycles restart or yoyo.
     public abstract class ABSTweenComponent : IHOTweenComponent
     {
         internal string id;
@@ -23,16 +16,14 @@ namespace Holoville.HOTween
         internal bool hasIntId, killed, started;
         internal int loops = 1, cycle;
         internal LoopType loopType;
-        internal float delay, elapsed;
+        internal float elapsed;
         internal TweenDelegate.TweenCallback onComplete, onUpdate;
         internal Sequence owner;
 
         public bool isComplete { get; internal set; }
-        public string Id => id;
-        public int IntId => intId;
         public abstract float duration { get; }
         internal virtual object Target => null;
-        internal float FullDuration => delay + duration * Math.Max(loops, 1);
+        internal float FullDuration => duration * Math.Max(loops, 1);
 
         internal abstract void Startup();
         internal abstract void Render(float time, bool newCycle);
@@ -49,7 +40,7 @@ namespace Holoville.HOTween
         internal void Goto(float p)
         {
             if (killed || isComplete) return;
-            float t = p - delay;
+            float t = p;
             if (t < 0) return;
             if (!started) { started = true; Startup(); }
             float d = duration;
@@ -112,7 +103,7 @@ namespace Holoville.HOTween
             this.target = target;
             this.seconds = Math.Max(0f, seconds);
             id = p.id; intId = p.intId; hasIntId = p.hasIntId;
-            loops = p.loops; loopType = p.loopType; delay = p.delay;
+            loops = p.loops; loopType = p.loopType;
             onComplete = p.onComplete; onUpdate = p.onUpdate;
             ease = p.ease; easeParam = p.easeParam;
             if (target == null) { Console.WriteLine("[hotween] To() with a null target"); return; }
@@ -222,7 +213,7 @@ namespace Holoville.HOTween
         internal int intId, loops = 1;
         internal bool hasIntId;
         internal LoopType loopType;
-        internal float delay, easeParam = float.NaN;
+        internal float easeParam = float.NaN;
         internal EaseType ease = EaseType.EaseOutQuad;
         internal TweenDelegate.TweenCallback onComplete, onUpdate;
 
@@ -231,9 +222,7 @@ namespace Holoville.HOTween
         public TweenParms IntId(int value) { intId = value; hasIntId = true; return this; }
         public TweenParms Ease(EaseType type) { ease = type; return this; }
         public TweenParms Ease(EaseType type, float amplitudeOrOvershoot) { ease = type; easeParam = amplitudeOrOvershoot; return this; }
-        public TweenParms Loops(int count) => Loops(count, LoopType.Restart);
         public TweenParms Loops(int count, LoopType type) { loops = count; loopType = type; return this; }
-        public TweenParms Delay(float seconds) { delay = seconds; return this; }
         public TweenParms OnComplete(TweenDelegate.TweenCallback cb) { onComplete = cb; return this; }
         public TweenParms OnUpdate(TweenDelegate.TweenCallback cb) { onUpdate = cb; return this; }
     }

@@ -9,9 +9,7 @@ namespace PriveLio
     {
         public sealed class Entry
         {
-            public string title, message;
             public DateTime fire;
-            public bool flag;
         }
 
         static readonly Dictionary<string, Entry> alarms = new Dictionary<string, Entry>();
@@ -21,7 +19,7 @@ namespace PriveLio
 
         public static void Register(string key, string title, string message, DateTime fire, bool flag)
         {
-            alarms[key] = new Entry { title = title, message = message, fire = fire, flag = flag };
+            alarms[key] = new Entry { fire = fire };
             Console.WriteLine("[alarm] " + key + " at " + fire.ToString("yyyy-MM-dd HH:mm") + ": " + message);
         }
 

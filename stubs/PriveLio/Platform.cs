@@ -5,7 +5,7 @@ using UnityEngine;
 
 public static class PlatformContext
 {
-    public enum StoreType { GoogleStore, AmazonStore }
+    public enum StoreType { GoogleStore }
 }
 
 namespace PriveLio

@@ -14,8 +14,6 @@ namespace UnityEngine
         public static event Action Resetting;
         public static bool QuitRequested;
         public static bool ThrowOnError;   // rethrow exceptions from game messages instead of logging them
-        public static int ErrorCount;
-        public static Exception LastError;
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -70,7 +68,6 @@ namespace UnityEngine
 
         internal static void Error(Exception e)
         {
-            ErrorCount++; LastError = e;
             if (ThrowOnError) ExceptionDispatchInfo.Capture(e).Throw();
             Console.Out.WriteLine("[exception] " + e);
         }
@@ -84,36 +81,36 @@ namespace UnityEngine
                 if (cam != null && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out var hit))
                 {
                     mouseTarget = hit.collider.gameObject;
-                    mouseTarget.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+                    mouseTarget.SendMessage("OnMouseDown");
                 }
             }
             else if (Input.GetMouseButton(0) && mouseTarget != null)
-                mouseTarget.SendMessage("OnMouseDrag", null, SendMessageOptions.DontRequireReceiver);
+                mouseTarget.SendMessage("OnMouseDrag");
             if (Input.GetMouseButtonUp(0) && mouseTarget != null)
             {
                 var t = mouseTarget; mouseTarget = null;
-                t.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
+                t.SendMessage("OnMouseUp");
             }
         }
 
         // ---- Invoke ----
-        internal sealed class Invocation { public MonoBehaviour owner; public string method; public double due, repeat; public Action act; }
-        internal static void Schedule(MonoBehaviour owner, float delay, Action act, string method = null, float repeat = -1)
-            => invokes.Add(new Invocation { owner = owner, method = method, due = now + Math.Max(0, delay), repeat = repeat, act = act });
+        internal sealed class Invocation { public MonoBehaviour owner; public double due; public Action act; }
+        internal static void Schedule(MonoBehaviour owner, float delay, Action act)
+            => invokes.Add(new Invocation { owner = owner, due = now + Math.Max(0, delay), act = act });
         static void RunInvokes()
         {
             foreach (var inv in invokes.Where(i => i.due <= now + 1e-6).OrderBy(i => i.due).ToArray())
             {
                 if (!invokes.Contains(inv)) continue;
-                if (inv.repeat > 0) inv.due += inv.repeat; else invokes.Remove(inv);
+                invokes.Remove(inv);
                 try { inv.act(); } catch (Exception e) { Error(e); }
             }
         }
 
         // ---- Coroutines ----
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string method = null)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { owner = owner, root = routine, method = method };
+            var c = new Coroutine { owner = owner, root = routine };
             if (routine == null) { c.done = true; return c; }
             if (!owner.gameObject.activeInHierarchy)
             {
@@ -168,29 +165,19 @@ namespace UnityEngine
 
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
     }
     public sealed class WaitUntil : CustomYieldInstruction
     {
         readonly Func<bool> p; public WaitUntil(Func<bool> predicate) { p = predicate; }
         public override bool keepWaiting => !p();
     }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> p; public WaitWhile(Func<bool> predicate) { p = predicate; }
-        public override bool keepWaiting => p();
-    }
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
         internal IEnumerator root;
-        internal string method;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal object wait;
@@ -208,22 +195,12 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => Engine.DeltaTime;
-        public static float unscaledDeltaTime => Engine.DeltaTime;
-        public static float smoothDeltaTime => Engine.DeltaTime;
         public static float time => (float)Engine.now;
-        public static float unscaledTime => (float)Engine.now;
-        public static float timeSinceLevelLoad => (float)Engine.now;
-        public static float realtimeSinceStartup => (float)Engine.now;
-        public static int frameCount => Engine.frame;
-        public static float timeScale = 1f;
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2,
+        None = 0, Escape = 27,
     }
 
     public static class Input
@@ -238,12 +215,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int b) => b == 0 && down;
         public static bool GetMouseButtonUp(int b) => b == 0 && up;
         public static bool anyKey => held || keys.Count > 0;
-        public static bool anyKeyDown => down || keys.Count > 0;
-        public static bool GetKeyDown(KeyCode k) => keys.Contains(k) || (k == KeyCode.Mouse0 && down);
-        public static bool GetKey(KeyCode k) => keys.Contains(k) || (k == KeyCode.Mouse0 && held);
-        public static bool GetKeyUp(KeyCode k) => k == KeyCode.Mouse0 && up;
-        public static bool multiTouchEnabled { get; set; }
-        public static int touchCount => 0;
+        public static bool GetKeyDown(KeyCode k) => keys.Contains(k);
 
         internal static void Clear() { queue.Clear(); keys.Clear(); held = down = up = false; pos = Vector3.zero; }
         // Applies queued input: any keys, and at most one pointer event per frame.
@@ -268,59 +240,36 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 720;
         public static int height { get; private set; } = 1280;
-        public static float dpi => 320f;
-        public static bool fullScreen { get; set; } = true;
-        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
+        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static string version => "1.0";
-        public static int targetFrameRate { get; set; } = 30;
-        public static string persistentDataPath => System.IO.Path.GetDirectoryName(PlayerPrefs.FilePath);
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;   // settable: the device's network
         public static void Quit() { Console.Out.WriteLine("Application.Quit"); Engine.QuitRequested = true; }
-        public static void OpenURL(string url) => Console.Out.WriteLine("[app] OpenURL " + url);
     }
 
     public static class Random
     {
         static System.Random rng = new System.Random(0);
         public static void InitState(int seed) => rng = new System.Random(seed);
-        public static float value => (float)rng.NextDouble();
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
         public static float Range(float min, float max) => min + (max - min) * (float)rng.NextDouble();
     }
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         public static void Log(object m) => Console.Out.WriteLine(m);
-        public static void Log(object m, Object context) => Log(m);
-        public static void LogFormat(string f, params object[] a) => Log(string.Format(f, a));
         public static void LogWarning(object m) => Console.Out.WriteLine("[warning] " + m);
-        public static void LogWarning(object m, Object context) => LogWarning(m);
-        public static void LogWarningFormat(string f, params object[] a) => LogWarning(string.Format(f, a));
-        public static void LogError(object m) => Console.Out.WriteLine("[error] " + m);
-        public static void LogError(object m, Object context) => LogError(m);
-        public static void LogErrorFormat(string f, params object[] a) => LogError(string.Format(f, a));
-        public static void LogException(Exception e) => LogError(e);
-        public static void Assert(bool c, object m = null) { if (!c) LogError("Assertion failed " + m); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
     }
 
-    public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
+    public enum AndroidActivityIndicatorStyle { Large = 0 }
     public static class Handheld
     {
         public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) => Console.Out.WriteLine("[handheld] SetActivityIndicatorStyle " + style);
         public static void StartActivityIndicator() => Console.Out.WriteLine("[handheld] StartActivityIndicator");
         public static void StopActivityIndicator() => Console.Out.WriteLine("[handheld] StopActivityIndicator");
-        public static void Vibrate() => Console.Out.WriteLine("[handheld] Vibrate");
     }
 }

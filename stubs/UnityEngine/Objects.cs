@@ -12,12 +12,9 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type t) { m_Type0 = t; }
-        public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; }
-        public RequireComponent(Type t, Type t1, Type t2) { m_Type0 = t; m_Type1 = t1; m_Type2 = t2; }
     }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Object
     {
@@ -29,10 +26,8 @@ namespace UnityEngine
         public int GetInstanceID() => id;
         public override int GetHashCode() => id;
         public override bool Equals(object o) => o is Object u ? this == u : (o == null && destroyed);
-        public override string ToString() => $"{name} ({GetType().Name})";
 
         static bool IsNull(Object o) => (object)o == null || o.destroyed;
-        public static implicit operator bool(Object o) => !IsNull(o);
         public static bool operator ==(Object a, Object b)
         {
             if ((object)a == null || (object)b == null) return IsNull(a) && IsNull(b);
@@ -41,13 +36,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
 
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) { if (!IsNull(obj)) obj.DestroySelf(); }
-        public static void Destroy(Object obj) => DestroyImmediate(obj);
-        public static void Destroy(Object obj, float t)
-        {
-            if (t <= 0) { DestroyImmediate(obj); return; }
-            Engine.Schedule(null, t, () => DestroyImmediate(obj));
-        }
-        public static void DontDestroyOnLoad(Object obj) { }
         internal virtual void DestroySelf() => destroyed = true;
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
@@ -61,18 +49,14 @@ namespace UnityEngine
         bool selfActive = true;
         public Transform transform { get; }
         public GameObject gameObject => this;
-        public string tag = "Untagged";
-        public int layer;
 
-        public GameObject() : this("New Game Object") { }
-        public GameObject(string name, params Type[] types)
+        public GameObject(string name)
         {
             this.name = name;
             transform = new Transform();
             transform.Attach(this);
             components.Add(transform);
             Engine.objects.Add(this);
-            foreach (var t in types) AddComponent(t);
         }
 
         public bool activeSelf => selfActive;
@@ -101,8 +85,7 @@ namespace UnityEngine
         {
             if (type == typeof(Transform)) return transform;
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (rt != null && GetComponent(rt) == null) AddComponent(rt);
+                if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
             components.Add(c);
@@ -112,38 +95,25 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type t) => components.FirstOrDefault(c => t.IsInstanceOfType(c) && !c.destroyed);
-        public Component GetComponent(string typeName) => components.FirstOrDefault(c => c.GetType().Name == typeName);
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        public T[] GetComponentsInChildren<T>()
         {
             var list = new List<T>();
-            Collect(this, includeInactive, list);
+            Collect(this, list);
             return list.ToArray();
         }
-        static void Collect<T>(GameObject go, bool inactive, List<T> list)
+        static void Collect<T>(GameObject go, List<T> list)
         {
-            if (!inactive && !go.activeInHierarchy) return;
+            if (!go.activeInHierarchy) return;
             list.AddRange(go.GetComponents<T>());
-            foreach (var ch in go.transform.children) Collect(ch.gameObject, inactive, list);
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default;
+            foreach (var ch in go.transform.children) Collect(ch.gameObject, list);
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value = null)
         {
             if (!activeInHierarchy) return;
             foreach (var c in components.ToArray())
                 if (c is MonoBehaviour mb && !mb.destroyed) Messages.Send(mb, methodName, value);
-        }
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, value, options);
-            foreach (var ch in transform.children.ToArray()) ch.gameObject.BroadcastMessage(methodName, value, options);
         }
 
         public static GameObject Find(string name)
@@ -173,15 +143,8 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go?.transform;
         public override string name { get => go?.name; set { if (go != null) go.name = value; } }
-        public string tag { get => go.tag; set => go.tag = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type t) => go.GetComponent(t);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public void SendMessage(string m, object v = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) => go.SendMessage(m, v, o);
-        public void BroadcastMessage(string m, object v = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(m, v, o);
+        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
         internal override void DestroySelf()
         {
             if (this is Transform) { go.DestroySelf(); return; }
@@ -226,17 +189,9 @@ namespace UnityEngine
         }
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.Start(this, routine);
-        public Coroutine StartCoroutine(string methodName, object value = null) => Engine.Start(this, Messages.Invoke(this, methodName, value) as IEnumerator, methodName);
+        public Coroutine StartCoroutine(string methodName) => Engine.Start(this, Messages.Invoke(this, methodName, null) as IEnumerator);
         public void StopCoroutine(IEnumerator routine) => Engine.Stop(c => c.owner == this && c.root == routine);
-        public void StopCoroutine(Coroutine routine) => Engine.Stop(c => c == routine);
-        public void StopCoroutine(string methodName) => Engine.Stop(c => c.owner == this && c.method == methodName);
-        public void StopAllCoroutines() => Engine.Stop(c => c.owner == this);
-        public void Invoke(string methodName, float time) => Engine.Schedule(this, time, () => Messages.Send(this, methodName, null), methodName);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.Schedule(this, time, () => Messages.Send(this, methodName, null), methodName, repeatRate);
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
-        public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-        public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.owner == this && i.method == methodName);
-        public static void print(object message) => Debug.Log(message);
+        public void Invoke(string methodName, float time) => Engine.Schedule(this, time, () => Messages.Send(this, methodName, null));
     }
 
     // Finds Unity messages by name (private ones too, most-derived first) and calls them.
@@ -253,7 +208,6 @@ namespace UnityEngine
                      .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
             return cache[(type, name)] = m;
         }
-        internal static bool Has(MonoBehaviour mb, string name) => Find(mb.GetType(), name) != null;
         internal static object Invoke(MonoBehaviour mb, string name, object arg)
         {
             var m = Find(mb.GetType(), name);
@@ -273,7 +227,7 @@ namespace UnityEngine
         internal static void Send(MonoBehaviour mb, string name, object arg) => Invoke(mb, name, arg);
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentT;
@@ -289,14 +243,8 @@ namespace UnityEngine
             get => eulerHint ?? lrot.eulerAngles;
             set { lrot = Quaternion.Euler(value); eulerHint = value; }
         }
-        public Transform parent { get => parentT; set => SetParent(value, true); }
+        public Transform parent => parentT;
         public Transform root => parentT == null ? this : parentT.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
-        public void SetAsLastSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Add(this); } }
-        public void SetAsFirstSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Insert(0, this); } }
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
         public Vector3 position
@@ -309,34 +257,20 @@ namespace UnityEngine
             get => parentT == null ? lrot : parentT.rotation * lrot;
             set => localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentT == null ? lscale : Vector3.Scale(parentT.lossyScale, lscale);
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p)
         {
             var v = lpos + lrot * Vector3.Scale(lscale, p);
             return parentT == null ? v : parentT.TransformPoint(v);
         }
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 w)
         {
             var v = Quaternion.Inverse(lrot) * ((parentT == null ? w : parentT.InverseTransformPoint(w)) - lpos);
             return new Vector3(Div(v.x, lscale.x), Div(v.y, lscale.y), Div(v.z, lscale.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
-        public void Translate(Vector3 d) => localPosition += lrot * d;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-        public void Rotate(Vector3 euler) => localRotation = lrot * Quaternion.Euler(euler);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void SetPositionAndRotation(Vector3 p, Quaternion q) { position = p; rotation = q; }
-
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == this || (p != null && p.IsChildOf(this))) return;
@@ -364,7 +298,5 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) => Find(n);
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
     }
 }

@@ -24,14 +24,10 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Get(key) is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key) is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Get(key) is string s ? s : defaultValue;
         public static bool HasKey(string key) => Get(key) != null;
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static void DeleteKey(string key) { Ensure(); values.Remove(key); Write(); }
-        public static void DeleteAll() { Ensure(); values.Clear(); Write(); }
         public static void Save() { Ensure(); Write(); }
 
         static object Get(string key) { Ensure(); return values.TryGetValue(key, out var v) ? v : null; }
