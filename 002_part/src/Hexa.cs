@@ -523,6 +523,7 @@ public class Hexa : MonoBehaviour
         UpdateScore(0);
         rotateHandler.GaugeCount = PlayerPrefs.GetInt("ROTATE_GAUGE_COUNT", 0);
         rotateHandler.SetGauge();
+        BMTool.Seed = DataContainer<Data.Root>.Data.gameData.record.lastSeed;
 
         SetNumber = DataContainer<Data.Root>.Data.gameData.record.setNumber;
         PlayTime = DataContainer<Data.Root>.Data.gameData.record.playTime;
@@ -536,7 +537,7 @@ public class Hexa : MonoBehaviour
         int[][] blockData = DataContainer<Data.Root>.Data.gameData.record.blockManagerState;
         board.GenerateBoard(boardData);
         blockManager.GenerateBlocks(blockData);
-        // Rebuilding the tray draws star rolls, so the seed is restored after it.
+        // Rebuilding the tray draws star rolls, so the seed is restored again after it.
         BMTool.Seed = DataContainer<Data.Root>.Data.gameData.record.lastSeed;
 
         bool hasPlaceForBlock = GetPlaceableBlockCount() > 0;
