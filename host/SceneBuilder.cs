@@ -91,8 +91,11 @@ public static class SceneBuilder
             go.AddComponent<tk2dUIItem>();
         }, "shadow hint gray glowParticle"));
         Vector3 g = HexaConst.BLOCK_GEN_SIZE;
+        // BlockManager keeps an abandoned block as an empty seat's placeholder, so the pool holds enough idle blocks
+        // never to hand that placeholder straight back to the next seat.
+        const int blockPoolSize = 8;
         BMPool.Register("block", () => Prefab<Block>("block", cam, s, go =>
-            go.AddComponent<BoxCollider>().size = new Vector3(3.2f / g.x, 3f / g.y, 0.2f), "indicator indicatorAppear"), 8);
+            go.AddComponent<BoxCollider>().size = new Vector3(3.2f / g.x, 3f / g.y, 0.2f), "indicator indicatorAppear"), blockPoolSize);
         BMPool.Register("blockTile", () => Prefab<BlockTile>("blockTile", cam, s, null, "dropShadow blockShine"));
         BMPool.Register("star", () => Prefab<tk2dSprite>("star", cam));
         BMPool.Register("scoreEffectLine", () => Prefab<ScoreEffectLine>("scoreEffectLine", cam));

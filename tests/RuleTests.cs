@@ -242,7 +242,7 @@ public class RuleTests : GameTest
             Engine.Run(10f);
             Assert.Equal(fullGauge ? Hexa.STATE.PLAY : Hexa.STATE.OVER, hexa.GameState);
             Assert.Equal(!fullGauge, Open("ResultPopup"));
-            Assert.Equal(1, Tray(1).Matrix.GetLength(0));   // probing the turns leaves the block as it was
+            Assert.Equal((1, Block.ROTATION.A0), (Tray(1).Matrix.GetLength(0), Tray(1).Rotation));   // probing the turns leaves the block as it was
         }
     }
 

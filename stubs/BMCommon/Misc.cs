@@ -88,7 +88,6 @@ public static class BMExtensions
 
 public class BMShaker : MonoBehaviour
 {
-    static readonly System.Random rnd = new System.Random();
     Vector3 rest, strength;
     float end;
     bool shaking;
@@ -111,7 +110,7 @@ public class BMShaker : MonoBehaviour
 
     void OnDisable() { if (shaking) { transform.localPosition = rest; shaking = false; } }
 
-    static float R() { return (float)(rnd.NextDouble() * 2.0 - 1.0); }
+    static float R() { return UnityEngine.Random.Range(-1f, 1f); }
 }
 
 namespace BMCommon

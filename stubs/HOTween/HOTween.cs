@@ -60,8 +60,8 @@ namespace Holoville.HOTween
                 try { c.Advance(dt); }
                 catch (Exception ex)
                 {
-                    Console.WriteLine("[hotween] tween stopped: " + ex);
                     c.killed = true;
+                    Engine.Error(ex);
                 }
             }
             running.RemoveAll(c => c.killed || c.isComplete || c.owner != null);

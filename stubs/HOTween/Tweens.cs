@@ -67,7 +67,7 @@ namespace Holoville.HOTween
         {
             if (cb == null) return;
             try { cb(); }
-            catch (Exception ex) { Console.WriteLine("[hotween] callback threw: " + ex); }
+            catch (Exception ex) { UnityEngine.Engine.Error(ex); }
         }
 
         public void Play()

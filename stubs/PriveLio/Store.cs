@@ -30,9 +30,6 @@ namespace PriveLio.Store
 {
     public class UncleBill
     {
-        // Test switch: only a test sets it; then purchases answer paid and restore returns the non-consumables.
-        public static bool TestAnswerPaid;
-
         static readonly ShopItem[] catalogue =
         {
             new ShopItem("adfree", false, "com.privelio.hexa.adfree", new ShopItem.Package("adfree", 1)),
@@ -49,19 +46,15 @@ namespace PriveLio.Store
 
         public static void AskForBuy(string priceId, bool consumable, Action<bool> callback)
         {
-            bool paid = TestAnswerPaid;
-            Console.WriteLine("[store] AskForBuy " + priceId + " -> " + (paid ? "paid" : "unpaid"));
-            if (callback != null) callback(paid);
+            Console.WriteLine("[store] AskForBuy " + priceId + " -> unpaid");
+            if (callback != null) callback(false);
         }
 
         public static void RestoreAllPurchases(Action<string[]> callback)
         {
-            // Nothing bought answers null: the callers read null as "nothing to restore".
-            string[] items = TestAnswerPaid
-                ? Array.ConvertAll(Array.FindAll(catalogue, s => !s.consumable), s => s.id)
-                : null;
-            Console.WriteLine("[store] RestoreAllPurchases -> " + (items == null ? "nothing" : "[" + string.Join(",", items) + "]"));
-            if (callback != null) callback(items);
+            // Nothing was bought: null, which the callers read as "nothing to restore".
+            Console.WriteLine("[store] RestoreAllPurchases -> nothing");
+            if (callback != null) callback(null);
         }
 
         public static void OpenStore()

@@ -47,7 +47,6 @@ namespace UnityEngine
             foreach (var mb in snap) if (mb.started && mb.isActiveAndEnabled) Messages.Call(mb, "Update");
             RunInvokes();
             foreach (var c in coroutines.ToArray()) if (!c.done && c.Ready()) Step(c);
-            foreach (var mb in snap) if (mb.started && mb.isActiveAndEnabled) Messages.Call(mb, "LateUpdate");
             Input.EndFrame();
         }
 
@@ -66,7 +65,7 @@ namespace UnityEngine
             foreach (var mb in behaviours.ToArray()) if (mb.gameObject.activeInHierarchy) Messages.Send(mb, "OnApplicationPause", paused);
         }
 
-        internal static void Error(Exception e)
+        public static void Error(Exception e)
         {
             if (ThrowOnError) ExceptionDispatchInfo.Capture(e).Throw();
             Console.Out.WriteLine("[exception] " + e);

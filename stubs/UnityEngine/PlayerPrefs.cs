@@ -28,7 +28,7 @@ namespace UnityEngine
         public static bool HasKey(string key) => Get(key) != null;
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static void Save() { Ensure(); Write(); }
+        public static void Save() { Ensure(); }   // every Set is already written through
 
         static object Get(string key) { Ensure(); return values.TryGetValue(key, out var v) ? v : null; }
         static void Set(string key, object v) { Ensure(); values[key] = v; Write(); }

@@ -1,6 +1,5 @@
 // Stand-in for 2D Toolkit's UI (items, toggle buttons, the manager that turns taps into messages); 2D Toolkit is not available here.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 // A touchable item: needs a BoxCollider on its object. A tap sends SendMessageOnClickMethodName to sendMessageTarget.
@@ -9,7 +8,7 @@ public class tk2dUIItem : MonoBehaviour
     public GameObject sendMessageTarget;
     public string SendMessageOnClickMethodName;
 
-    void Awake() { tk2dUIManager.Register(this); }
+    void Awake() { var _ = tk2dUIManager.Instance; }
 }
 
 // Lives on the same object as a tk2dUIItem; a tap flips IsOn and sends SendMessageOnToggleMethodName(this).
@@ -23,12 +22,11 @@ public class tk2dUIToggleButton : MonoBehaviour
 public class tk2dUIManager : MonoBehaviour
 {
     static tk2dUIManager instance;
-    static readonly List<tk2dUIItem> items = new List<tk2dUIItem>();
     tk2dUIItem pressed;
 
     static tk2dUIManager()
     {
-        Engine.Resetting += () => { instance = null; items.Clear(); };
+        Engine.Resetting += () => { instance = null; };
     }
 
     public static tk2dUIManager Instance
@@ -40,51 +38,22 @@ public class tk2dUIManager : MonoBehaviour
         }
     }
 
-    internal static void Register(tk2dUIItem item)
-    {
-        if (!items.Contains(item)) items.Add(item);
-        var _ = Instance;
-    }
-
-    // The tk2dUIItem nearest the camera (smallest z of its enabled collider's bounds) under the screen point, or null.
+    // The item on the nearest collider under the screen point (anything in front, e.g. Scene's lock, hides it), or null.
     public tk2dUIItem RaycastForUIItem(Vector2 screenPos)
     {
         Camera cam = Camera.main;
         if (cam == null) return null;
-        Vector3 o = cam.ScreenPointToRay(new Vector3(screenPos.x, screenPos.y, 0f)).origin;
-        tk2dUIItem best = null;
-        float bestZ = float.MaxValue;
-        items.RemoveAll(i => i == null);
-        foreach (var item in items)
-        {
-            if (!item.enabled || !item.gameObject.activeInHierarchy) continue;
-            var col = item.GetComponent<BoxCollider>();
-            if (col == null || !col.enabled) continue;
-            Bounds b = col.bounds;
-            if (o.x < b.min.x || o.x > b.max.x || o.y < b.min.y || o.y > b.max.y) continue;
-            if (b.min.z < bestZ) { bestZ = b.min.z; best = item; }
-        }
-        return best;
-    }
-
-    public tk2dUIItem RaycastForUIItem(Vector3 screenPos) { return RaycastForUIItem(new Vector2(screenPos.x, screenPos.y)); }
-
-    // The item on the nearest collider under the pointer (anything in front, e.g. Scene's lock, hides it).
-    static tk2dUIItem ItemUnderPointer()
-    {
-        Camera cam = Camera.main;
-        if (cam == null) return null;
         RaycastHit hit;
-        if (!Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit) || hit.collider == null) return null;
+        if (!Physics.Raycast(cam.ScreenPointToRay(new Vector3(screenPos.x, screenPos.y, 0f)), out hit) || hit.collider == null) return null;
         var item = hit.collider.GetComponent<tk2dUIItem>();
         return item != null && item.enabled ? item : null;
     }
 
     void Update()
     {
-        if (Input.GetMouseButtonDown(0)) pressed = ItemUnderPointer();
+        if (Input.GetMouseButtonDown(0)) pressed = RaycastForUIItem(Input.mousePosition);
         if (!Input.GetMouseButtonUp(0)) return;
-        tk2dUIItem released = ItemUnderPointer(), item = pressed;
+        tk2dUIItem released = RaycastForUIItem(Input.mousePosition), item = pressed;
         pressed = null;
         if (item == null || released != item) return;
         var toggle = item.GetComponent<tk2dUIToggleButton>();
