@@ -27,6 +27,16 @@ public static class Program
         }
     }
 
+    // Press and release on the collider of the active object of that name nearest to the camera.
+    public static void Tap(string name)
+    {
+        var col = UnityEngine.Object.FindObjectsOfType<BoxCollider>().Where(c => c.enabled && c.name == name)
+            .OrderBy(c => c.bounds.min.z).FirstOrDefault() ?? throw new Exception("no active object with a collider named " + name);
+        var p = Camera.main.WorldToScreenPoint(col.bounds.center);
+        Engine.PointerDown(p.x, p.y); Engine.Run(0.1f);
+        Engine.PointerUp(p.x, p.y); Engine.Run(0.2f);
+    }
+
     static float N(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
     static void Do(string[] a)
@@ -36,13 +46,7 @@ public static class Program
             case "down": Engine.PointerDown(N(a[1]), N(a[2])); Engine.Run(0.15f); break;
             case "move": Engine.PointerMove(N(a[1]), N(a[2])); Engine.Run(0.15f); break;
             case "up": Engine.PointerUp(N(a[1]), N(a[2])); Engine.Run(0.15f); break;
-            case "tap":
-                var col = UnityEngine.Object.FindObjectsOfType<BoxCollider>().Where(c => c.enabled && c.name == a[1])
-                    .OrderBy(c => c.bounds.min.z).FirstOrDefault() ?? throw new Exception("no active object with a collider named " + a[1]);
-                var p = Camera.main.WorldToScreenPoint(col.bounds.center);
-                Engine.PointerDown(p.x, p.y); Engine.Run(0.1f);
-                Engine.PointerUp(p.x, p.y); Engine.Run(0.2f);
-                break;
+            case "tap": Tap(a[1]); break;
             case "key" when a.Length > 1 && a[1] == "escape": Engine.KeyDown(KeyCode.Escape); Engine.Run(0.2f); break;
             case "wait": Engine.Run(N(a[1])); break;
             case "pause": Engine.ApplicationPause(true); Engine.Run(0.1f); break;

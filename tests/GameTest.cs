@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -33,17 +32,16 @@ public abstract class GameTest : IDisposable
 
     protected static Data.Record Record { get { return DataContainer<Data.Root>.Data.gameData.record; } }
 
-    // Starts the program as a player would; with tutorialCleared the record says the tutorial was played before.
-    protected void Start(bool tutorialCleared = true, int seed = 1)
+    // Starts the program as a player would; with tutorialCleared the record says the tutorial was played before, and
+    // `set` changes the record first, as a previous run would have left it.
+    protected void Start(bool tutorialCleared = true, Action<Data.Record> set = null)
     {
         Engine.Reset();
-        if (tutorialCleared)
-        {
-            DataContainer<Data.Root>.Reload();
-            Record.didClearedTutorial = true;
-            DataContainer<Data.Root>.Data.gameData.SaveContext();
-        }
-        UnityEngine.Random.InitState(seed);
+        DataContainer<Data.Root>.Reload();
+        Record.didClearedTutorial = tutorialCleared;
+        if (set != null) set(Record);
+        DataContainer<Data.Root>.Data.gameData.SaveContext();
+        UnityEngine.Random.InitState(1);
         scene = SceneBuilder.Build();
         hexa = UnityEngine.Object.FindObjectOfType<Hexa>();
         Engine.Run(1f);
@@ -51,25 +49,31 @@ public abstract class GameTest : IDisposable
 
     protected static Vector3 Screen(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
 
-    // Drags the tray block so that its first tile lands on board tile `tile` (grabbed at full size, 3.5 units above the finger).
-    protected void Drag(Block block, int tile)
+    protected Block Tray(int i) { return hexa.blockManager.Blocks[i]; }
+
+    protected static bool Open(string popup) { return GameObject.Find(popup) != null; }
+
+    protected static string PopupLabel(string popup, string name) { return GameObject.Find(popup).transform.Find(name).GetComponent<tk2dTextMesh>().text; }
+
+    // Where the finger goes so that the block's first tile lands on board tile `tile` (grabbed at full size, 3.5 units
+    // above the finger).
+    protected Vector3 Aim(Block b, int tile)
     {
-        Vector3 from = Screen(block.transform.position);
-        float scale = block.transform.localScale.x;
-        Vector3 offset = (block.Tiles[0].transform.position - block.transform.position) / scale;
-        Vector3 to = Screen(hexa.board.Tiles[tile].transform.position - offset - new Vector3(0, 3.5f, 0));
-        Engine.PointerDown(from.x, from.y); Engine.Run(0.1f);
-        Engine.PointerMove(to.x, to.y); Engine.Run(0.2f);
-        Engine.PointerUp(to.x, to.y); Engine.Run(0.5f);
+        Vector3 offset = (b.Tiles[0].transform.position - b.transform.position) / b.transform.localScale.x;
+        return Screen(hexa.board.Tiles[tile].transform.position - offset - new Vector3(0, 3.5f, 0));
     }
 
-    protected void Tap(string name)
+    protected void Press(Block b) { Vector3 p = Screen(b.transform.position); Engine.PointerDown(p.x, p.y); Engine.Run(0.1f); }
+    protected static void Move(Vector3 p) { Engine.PointerMove(p.x, p.y); Engine.Run(0.3f); }
+    protected static void Release(Vector3 p) { Engine.PointerUp(p.x, p.y); Engine.Run(0.5f); }
+
+    protected void Drag(Block block, int tile)
     {
-        var col = UnityEngine.Object.FindObjectsOfType<BoxCollider>().Where(c => c.enabled && c.name == name).OrderBy(c => c.bounds.min.z).First();
-        Vector3 p = Screen(col.bounds.center);
-        Engine.PointerDown(p.x, p.y); Engine.Run(0.1f);
-        Engine.PointerUp(p.x, p.y); Engine.Run(0.2f);
+        Vector3 to = Aim(block, tile);
+        Press(block); Move(to); Release(to);
     }
+
+    protected static void Tap(string name) { Program.Tap(name); }
 
     protected string Label(string name)
     {

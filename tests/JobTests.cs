@@ -26,15 +26,7 @@ public class JobTests : GameTest
         hexa.blockManager.GenerateBlocks(TrayOf(tray));
     }
 
-    // Starts with the record changed first (as a previous run would have left it).
-    void Start(Action<Data.Record> set)
-    {
-        Engine.Reset();
-        DataContainer<Data.Root>.Reload();
-        set(Record);
-        DataContainer<Data.Root>.Data.gameData.SaveContext();
-        Start();
-    }
+    void Start(Action<Data.Record> set) { Start(true, set); }
 
     void Resume(int score, int placed, string[] board, int[] tray, int playTime = 0) => Start(r =>
     {
@@ -42,22 +34,12 @@ public class JobTests : GameTest
         r.occupancyRate = 0; r.didContinued = false; r.boardState = Pic(board); r.blockManagerState = TrayOf(tray);
     });
 
-    Block Tray(int i) => hexa.blockManager.Blocks[i];
     int Occupied => hexa.blockManager.Blocks.Count(b => b.State == RECYCLE_STATE.OCCUPIED);
     bool Filled(params int[] tiles) => tiles.All(i => hexa.board.Tiles[i].HasBlock);
     string Board => string.Concat(hexa.board.Tiles.Select(t => t.HasBlock ? 'o' : '.'));
     string TrayTypes => string.Join(" ", hexa.blockManager.Blocks.Select(b => b.State == RECYCLE_STATE.OCCUPIED ? b.Type.ToString() : "-"));
     static bool Near(Vector3 a, Vector3 b) => Mathf.Abs(a.x - b.x) < 0.01f && Mathf.Abs(a.y - b.y) < 0.01f;
 
-    // Where the finger goes so that the block's first tile lands on `tile` (as GameTest.Drag).
-    Vector3 Aim(Block b, int tile)
-    {
-        Vector3 offset = (b.Tiles[0].transform.position - b.transform.position) / b.transform.localScale.x;
-        return Screen(hexa.board.Tiles[tile].transform.position - offset - new Vector3(0, 3.5f, 0));
-    }
-    void Press(Block b) { Vector3 p = Screen(b.transform.position); Engine.PointerDown(p.x, p.y); Engine.Run(0.1f); }
-    static void Move(Vector3 p) { Engine.PointerMove(p.x, p.y); Engine.Run(0.3f); }
-    static void Release(Vector3 p) { Engine.PointerUp(p.x, p.y); Engine.Run(0.5f); }
     void TapBlock(Block b) { Press(b); Release(Screen(b.transform.position)); }
 
     // The play-info panel (levels, time, difficulty, set, occupancy) opens only with cheats on.
@@ -67,8 +49,6 @@ public class JobTests : GameTest
         Tap("PlayInfo");
         Environment.SetEnvironmentVariable("HEXA_CHEAT", null);
     }
-
-    static string PopupLabel(string popup, string name) => GameObject.Find(popup).transform.Find(name).GetComponent<tk2dTextMesh>().text;
 
     // Runs frame by frame, collecting what the probe sees.
     static HashSet<T> Watch<T>(float seconds, Func<IEnumerable<T>> probe)

@@ -18,10 +18,6 @@ public class PartTests : GameTest
 
     string TapLog(string button) { Take(); Tap(button); return Take(); }
 
-    static bool Open(string popup) { return GameObject.Find(popup) != null; }
-
-    static string PopupLabel(string popup, string name) { return GameObject.Find(popup).transform.Find(name).GetComponent<tk2dTextMesh>().text; }
-
     static void Escape() { Engine.KeyDown(KeyCode.Escape); Engine.Run(0.2f); }
 
     // Shows a popup through Scene by name and returns the results its callback got.

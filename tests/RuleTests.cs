@@ -30,9 +30,7 @@ public class RuleTests : GameTest
         hexa.blockManager.GenerateBlocks(tray.Select(t => new[] { (int)t, 0 }).ToArray());
     }
 
-    Block Tray(int i) { return hexa.blockManager.Blocks[i]; }
     int[] Filled() { return hexa.board.Tiles.Where(t => t.HasBlock).Select(t => t.Index).ToArray(); }
-    static bool Open(string popup) { return GameObject.Find(popup) != null; }
 
     [Fact]
     public void BlockFitsOnlyOnFreeTilesInsideTheBoard()
