@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -45,6 +46,22 @@ public abstract class GameTest : IDisposable
         scene = SceneBuilder.Build();
         hexa = UnityEngine.Object.FindObjectOfType<Hexa>();
         Engine.Run(1f);
+    }
+
+    // Runs the start as its own process on this test's PlayerPrefs file, with the variables given (name, value, ...),
+    // and returns what it printed.
+    protected static string RunStart(string input, params string[] env)
+    {
+        var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "hexa.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true };
+        for (int i = 0; i < env.Length; i += 2) info.Environment[env[i]] = env[i + 1];
+        using (var p = Process.Start(info))
+        {
+            p.StandardInput.Write(input);
+            p.StandardInput.Close();
+            string output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return output;
+        }
     }
 
     protected static Vector3 Screen(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }

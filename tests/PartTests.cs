@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -198,6 +199,12 @@ public class PartTests : GameTest
             Assert.Equal((DateTime.Now.Date.AddDays(d), 20), (fire.Date, fire.Hour));   // 20:00 on each of the next seven days
         }
         Assert.Equal(DateTime.Now.Date.AddDays(8), PriveLio.Alarm.Registered["Daily2_1"].fire.Date);   // after the first week
+
+        // The days since install count alike in any time zone: 164 hours ago is day 6, one first-week reminder left.
+        PlayerPrefs.SetString("Profile.InstallTime", DateTime.UtcNow.AddHours(-164).ToString("o"));
+        string s = RunStart("", "TZ", "Asia/Seoul");
+        Assert.Equal(7, Regex.Matches(s, @"\[alarm\] Daily").Count);
+        Assert.Contains("[alarm] Daily1_1 ", s);
 
         PlayerPrefs.SetInt("Setting.enableNotice", 0);
         Start();

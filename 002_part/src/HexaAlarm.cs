@@ -11,7 +11,7 @@ public class HexaAlarm : MonoBehaviour
     /// Computed once when the class is first touched, so a session left open across days keeps the
     /// day count from its start.
     /// </summary>
-    static TimeSpan elapsedFromInstall = DateTime.Now - Profile.InstallTime.ToUniversalTime();
+    static TimeSpan elapsedFromInstall = DateTime.UtcNow - Profile.InstallTime.ToUniversalTime();
     
     public static void RegisterAlarm()
     {
