@@ -97,6 +97,20 @@ public class JobTests : GameTest
         Assert.Equal("0", Label("currentScoreLabel"));
         Assert.Equal("1 Set", Label("setNumberLabel"));
         Assert.Contains("[sound] play start", log.ToString());
+
+        // Two starts from the same record (tutorial played, no saved game) seed their games differently.
+        hexa.SetDefaultSaveData();
+        string saved = File.ReadAllText(prefsPath);
+        var seeds = new HashSet<int>();
+        for (int i = 0; i < 2; i++)
+        {
+            File.WriteAllText(prefsPath, saved);
+            Assert.Contains("[sound] play start", RunStart(""));
+            Engine.Reset();
+            DataContainer<Data.Root>.Reload();
+            seeds.Add(Record.lastSeed);
+        }
+        Assert.Equal(2, seeds.Count);
     }
 
     [Fact]

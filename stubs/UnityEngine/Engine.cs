@@ -252,7 +252,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random rng = new System.Random(0);
+        static System.Random rng = new System.Random();   // seeded anew on each run, as the engine does
         public static void InitState(int seed) => rng = new System.Random(seed);
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
         public static float Range(float min, float max) => min + (max - min) * (float)rng.NextDouble();
