@@ -79,6 +79,9 @@ public class PartTests : GameTest
         Start();   // the sound settings are kept for the next start
         Assert.False(BMSoundHelper.EnableBGM || BMSoundHelper.EnableSFX);
         Assert.DoesNotContain("[bgm] play", Take());
+        Tap("Pause");
+        Tap("Notice");   // shown off, as saved: one tap turns the reminders back on
+        Assert.Equal(1, PlayerPrefs.GetInt("Setting.enableNotice"));
     }
 
     [Fact]

@@ -17,6 +17,7 @@ public class PausePopupHandler : MonoBehaviour, IPopupWnd
 
     public tk2dUIToggleButton bgmToggle;
     public tk2dUIToggleButton sfxToggle;
+    public tk2dUIToggleButton noticeToggle;
 
     public TextMesh version;
     public TextMesh privacyNotice;
@@ -41,6 +42,7 @@ public class PausePopupHandler : MonoBehaviour, IPopupWnd
         //setting
         bgmToggle.IsOn = BMSoundHelper.EnableBGM;
         sfxToggle.IsOn = BMSoundHelper.EnableSFX;
+        noticeToggle.IsOn = PlayerPrefs.GetInt("Setting.enableNotice", 1) != 0;
 
         string version = PriveLio.NativeInterface.GetBundleVersion();
         this.version.text = string.Format("v{0}", version);
