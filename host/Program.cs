@@ -56,14 +56,15 @@ public static class Program
         }
     }
 
-    // The text stand-in for the renderer: the board top row first ('.' empty, 'o' block, '*' block with a star), then the tray.
-    static void Show()
+    // The text stand-in for the renderer: the board top row first ('.' empty, 'o' block, '*' block with a star, 'h' hinted),
+    // then the tray.
+    public static void Show()
     {
         var hexa = UnityEngine.Object.FindObjectOfType<Hexa>();
         var tiles = hexa.board.Tiles;
         for (int y = 7; y >= 0 && tiles.Count == 64; y--)
-            Console.WriteLine(string.Concat(Enumerable.Range(0, 8).Select(x =>
-                tiles[y * 8 + x].HasBlock ? (tiles[y * 8 + x].HasStar ? '*' : 'o') : '.')));
+            Console.WriteLine(string.Concat(tiles.GetRange(y * 8, 8).Select(t =>
+                t.HasBlock ? (t.HasStar ? '*' : 'o') : t.transform.Find("hint").gameObject.activeSelf ? 'h' : '.')));
         Console.WriteLine("tray: " + string.Join(" ", hexa.blockManager.Blocks.Select(b => b.State == RECYCLE_STATE.OCCUPIED ? b.Type.ToString() : "-")));
     }
 

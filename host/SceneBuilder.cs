@@ -63,6 +63,7 @@ public static class SceneBuilder
             ("newBestImage", Leaf<tk2dSprite>("newBestImage", topUI.transform, 3, 1)));
         Fill(hexa, cam);
         Off(hexa.gameObject, "trophyShine");
+        Off(topUI.gameObject, "newBestImage");
         Fill(tutorial, cam);
 
         // Top UI: score labels and the scene's buttons; the play-info panel (cheats only) starts hidden.

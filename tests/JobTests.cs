@@ -158,6 +158,8 @@ public class JobTests : GameTest
         Assert.Contains("[sound] play combo_hit_01", text);
         Assert.Contains("[sound] play combo_hit_02", text);
         Assert.Single(text.Split('\n'), l => l.Trim() == "[sound] play newbest");
+        Engine.Run(0.5f);
+        Assert.NotNull(GameObject.Find("newBestImage"));   // the badge stays once the effect ends
     }
 
     [Fact]
@@ -209,9 +211,11 @@ public class JobTests : GameTest
         Start();
         Setup(new[] { "ooooooo.", "oooooo.o", "ooooo.oo", "oooo.ooo", "ooo.oooo", "oo.oooo.", "..oooooo", "..oooooo" }, 0, 8, -1);
         Drag(Tray(0), 23);                      // leaves the square one spot: tiles 0, 1, 8, 9
+        log.GetStringBuilder().Clear();
+        Program.Show();                         // as the start's `show` prints it
+        string[] shown = { "ooooooo.", "oooooo.o", "ooooo.oo", "oooo.ooo", "ooo.oooo", "oo.ooooo", "hhoooooo", "hhoooooo", "" };
+        Assert.StartsWith(string.Join(Environment.NewLine, shown), log.ToString().Replace('*', 'o'));
         Func<int, GameObject> hint = i => hexa.board.Tiles[i].transform.Find("hint").gameObject;
-        Assert.All(new[] { 0, 1, 8, 9 }, i => Assert.True(hint(i).activeSelf));
-        Assert.False(hint(18).activeSelf);
         Engine.Run(19f);
         Assert.Equal(1f, hint(0).GetComponent<tk2dSprite>().color.a, 2);
         Engine.Run(1f);
@@ -287,6 +291,7 @@ public class JobTests : GameTest
 
         File.WriteAllText(prefsPath, saved);
         Start();
+        Assert.Null(GameObject.Find("newBestImage"));   // shown only on a new best
         Assert.Equal(board, Board);
         Assert.Equal(tray, TrayTypes);
         Assert.Equal("1", Label("currentScoreLabel"));
