@@ -248,6 +248,35 @@ public class RuleTests : GameTest
     static readonly int[] No3x3 = { 18, 21, 42, 45 };
 
     [Fact]
+    public void AResumedGameKeepsItsTurnsAndTheClearedBoardBonus()
+    {
+        // The line turned with the one charge, then the single placed in rotate mode: the line now fits only turned.
+        Start();
+        SetUp(NoRowOfFour, T.T1_1, T.T4_1);
+        hexa.rotateHandler.GaugeCount = 6;
+        hexa.rotateHandler.SetGauge();
+        Tap("Rotate");
+        Block line = Tray(1);
+        Press(line); Release(Screen(line.transform.position));
+        var turned = (line.transform.localEulerAngles, line.Tiles[0].transform.localEulerAngles);
+        Drag(Tray(0), 2);
+        Start();
+        line = Tray(1);
+        Assert.Equal((Hexa.STATE.PLAY, Block.ROTATION.A90, 4), (hexa.GameState, line.Rotation, line.Matrix.GetLength(0)));
+        Assert.Equal(turned, (line.transform.localEulerAngles, line.Tiles[0].transform.localEulerAngles));
+        Drag(line, 25);
+        Assert.Equal(new[] { 1, 2, 9, 17, 25 }, Filled().Except(NoRowOfFour).OrderBy(i => i));
+
+        // Emptying the board: the +300 added after the move is saved too.
+        Start();
+        SetUp(Row(0).Skip(1), T.T1_1);
+        Drag(Tray(0), 0);
+        Engine.Run(1f);
+        Start();
+        Assert.Equal(1 + 10 + 300, hexa.CurrentScore);
+    }
+
+    [Fact]
     public void ContinueIsOfferedFromScore100WhenNotUsed()
     {
         // (score before the last placement, continue used, online, continue offered); the placement adds 1 and leaves a

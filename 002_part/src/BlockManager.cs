@@ -75,8 +75,8 @@ public class BlockManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Each entry is {type, rotation}; the rotation is read but not passed on, and a NONE type
-    /// still takes a slot so later seats keep their indices.
+    /// Each entry is {type, rotation}; a block comes back turned as Block.Rotate leaves it, and a
+    /// NONE type still takes a slot so later seats keep their indices.
     /// </summary>
     private void GenerateList(int[][] _blockManagerState)
     {
@@ -93,7 +93,17 @@ public class BlockManager : MonoBehaviour {
             }
             else
             {
-                blocks.Add(GetBlock(type));
+                var block = GetBlock(type);
+                for (int r = 0; r < (int)rotation; r++)
+                {
+                    block.RotateMatrix();
+                }
+                block.transform.localEulerAngles = Vector3.back * 90f * (int)rotation;
+                foreach (BlockTile tile in block.Tiles)
+                {
+                    tile.transform.localEulerAngles = Vector3.forward * 90f * (int)rotation;
+                }
+                blocks.Add(block);
             }
         }
 

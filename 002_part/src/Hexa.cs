@@ -1690,6 +1690,10 @@ public class Hexa : MonoBehaviour
         UpdateScore(CLEAR_BOARD_SCORE);
         AnimateClearScoreFeedback();
         AnimateClearWordEffect();
+        if (HasSavedGame())
+        {
+            SaveCurrentGame();
+        }
     }
 
     private IEnumerator CoNewBestScore()
