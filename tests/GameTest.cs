@@ -48,15 +48,14 @@ public abstract class GameTest : IDisposable
         Engine.Run(1f);
     }
 
-    // Runs the start as its own process on this test's PlayerPrefs file, with the variables given (name, value, ...),
-    // and returns what it printed.
-    protected static string RunStart(string input, params string[] env)
+    // Runs the start as its own process (no input) on this test's PlayerPrefs file, with the variables given
+    // (name, value, ...), and returns what it printed.
+    protected static string RunStart(params string[] env)
     {
         var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "hexa.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true };
         for (int i = 0; i < env.Length; i += 2) info.Environment[env[i]] = env[i + 1];
         using (var p = Process.Start(info))
         {
-            p.StandardInput.Write(input);
             p.StandardInput.Close();
             string output = p.StandardOutput.ReadToEnd();
             p.WaitForExit();

@@ -105,7 +105,7 @@ public class JobTests : GameTest
         for (int i = 0; i < 2; i++)
         {
             File.WriteAllText(prefsPath, saved);
-            Assert.Contains("[sound] play start", RunStart(""));
+            Assert.Contains("[sound] play start", RunStart());
             Engine.Reset();
             DataContainer<Data.Root>.Reload();
             seeds.Add(Record.lastSeed);

@@ -205,7 +205,7 @@ public class PartTests : GameTest
 
         // The days since install count alike in any time zone: 164 hours ago is day 6, one first-week reminder left.
         PlayerPrefs.SetString("Profile.InstallTime", DateTime.UtcNow.AddHours(-164).ToString("o"));
-        string s = RunStart("", "TZ", "Asia/Seoul");
+        string s = RunStart("TZ", "Asia/Seoul");
         Assert.Equal(7, Regex.Matches(s, @"\[alarm\] Daily").Count);
         Assert.Contains("[alarm] Daily1_1 ", s);
 
