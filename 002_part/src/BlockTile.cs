@@ -58,6 +58,8 @@ public class BlockTile : BMRecycler
     // 드롭섀도우 활성화 설정..
     public void ActiveDropShadow( bool active ) {
 		if ( active ) {
+			// A hide tween still running would slide the shadow back and disable it.
+			HOTween.Kill( dropShadow.transform );
 			dropShadow.transform.localPosition = this.shadowPosition;
 			dropShadow.gameObject.SetActive( true );
 		} else {

@@ -186,9 +186,8 @@ public class BoardTile : BMRecycler
     public void RemoveBlock()
     {
         this.hasBlock = false;
-        // The field is written directly, so spriteType keeps its old value until HasStar is set
-        // again.
-        this.hasStar = false;
+        // Cleared through the property so spriteType goes back to "block" with the star.
+        this.HasStar = false;
     }
 
     public void RemoveBlockUI()

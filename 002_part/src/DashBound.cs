@@ -26,7 +26,7 @@ public class DashBound : MonoBehaviour {
 		float bd = this.blockScale * this.border * 0.01f;
 		float rd = this.blockScale * this.round * 0.01f; //this is a percentage of block scale
 		float ln = this.blockScale * this.lineWidth * 0.01f;
-		float un = 3;
+		float un = this.lineUVScale;
 		
 		// The old generated mesh is destroyed before a new one is built so repeated calls don't
 		// pile up orphaned meshes.
@@ -44,7 +44,7 @@ public class DashBound : MonoBehaviour {
 		// Here the corner radius scales with the rect width, not blockScale.
 		float rd = rc.width * this.round * 0.01f;
 		float ln = this.blockScale * this.lineWidth * 0.01f;
-		float un = 3;
+		float un = this.lineUVScale;
 		
 		if(mesh != null) {
 			DestroyImmediate (mesh, true);

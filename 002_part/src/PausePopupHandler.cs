@@ -113,8 +113,8 @@ public class PausePopupHandler : MonoBehaviour, IPopupWnd
         {
             Debug.Log("Fail to Build Texture2D");
         }
-
-        BMCommon.BMTool.ConvertToNonTransparent(texture2d);
+        else
+            BMCommon.BMTool.ConvertToNonTransparent(texture2d);
 
         string subject = "Block Puzzle!";
         string body = string.Empty;

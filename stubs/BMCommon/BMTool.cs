@@ -34,7 +34,6 @@ namespace BMCommon
 
         public static void ConvertToNonTransparent(Texture2D tex)
         {
-            if (tex == null) { Debug.Log("ConvertToNonTransparent: no texture"); return; }
             Color[] px = tex.GetPixels();
             for (int i = 0; i < px.Length; i++) px[i].a = 1f;
             tex.SetPixels(px);

@@ -111,6 +111,7 @@ namespace Holoville.HOTween
         public static int Complete(string id) => DoComplete(c => id != null && c.id == id);
         public static int Complete(object target) => DoComplete(c => target != null && c.Target == target);
         public static int Kill(string id) => DoKill(c => id != null && c.id == id);
+        public static int Kill(object target) => DoKill(c => target != null && c.Target == target);
     }
 
     // The hidden "HOTween" object's behaviour: advances every running tween each frame.
