@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-// Writes data sets A and B (GameData_<set>.bytes) into the folder given, default "..".
+// Writes data sets A and B (GameData_<set>.bytes) into the folder given, default "../../game/Data".
 // Difficulty rows: weights of BLOCK_DIFFICULTY L1..L5 (L1 1-2 tiles ... L4 3x3/T5_3, L5 long pieces)
 // for levels 1-2, 3-15 and 16+. Scripted sets (A only): one group of three BLOCK_TYPE numbers per level.
 static class Program
@@ -22,7 +22,7 @@ static class Program
 
     static void Main(string[] args)
     {
-        string dir = args.Length > 0 ? args[0] : "..";
+        string dir = args.Length > 0 ? args[0] : "../../game/Data";
         Write(dir, "A", Make(
             new[] { new byte[] { 45, 35, 12, 5, 3 }, new byte[] { 40, 35, 15, 6, 4 }, new byte[] { 35, 35, 16, 8, 6 } },
             new[] { new byte[] { 35, 35, 18, 7, 5 }, new byte[] { 30, 32, 20, 10, 8 }, new byte[] { 25, 30, 22, 12, 11 } },
