@@ -77,9 +77,9 @@ public class BlockTile : BMRecycler
 	public void AnimateScale(float scale) {
 		// Tagged with the parent's instance ID so all cells of one piece can be found and stopped
 		// as a group.
-		TweenParms moveTweenParms = new TweenParms().Prop("localScale", Vector3.one * scale).IntId(transform.parent.GetInstanceID());
+		TweenParms scaleTweenParms = new TweenParms().Prop("localScale", Vector3.one * scale).IntId(transform.parent.GetInstanceID());
 
-		HOTween.To( transform, 0.2f, moveTweenParms );
+		HOTween.To( transform, 0.2f, scaleTweenParms );
 	}
     
     public void AnimateBlockShine()

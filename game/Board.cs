@@ -78,9 +78,9 @@ public class Board : MonoBehaviour
         StarAnimCount = 0;
 
         int index = 0;
-        for (int y = 0; y < 8; y++)
+        for (int y = 0; y < height; y++)
         {
-            for (int x = 0; x < 8; x++)
+            for (int x = 0; x < width; x++)
             {
                 BoardTile tile = BMPool.GetItem<BoardTile>("boardTile", boardContainer);
                 // Index = y * 8 + x with y increasing upward. Every lookup of the form tiles[row *
@@ -104,7 +104,7 @@ public class Board : MonoBehaviour
 
     /// <summary>
     /// Rebuilds the board from saved state: one int[4] per tile, in row-major order from index 0 to
-    /// 63. The fields are type, color index, star flag and shadow flag; a flag counts as true only
+    /// 63. The fields are type, color index, block flag and star flag; a flag counts as true only
     /// when it is exactly 1. EMPTY tiles are created but left inactive, so the index-to-position
     /// mapping stays intact.
     /// </summary>
@@ -115,24 +115,24 @@ public class Board : MonoBehaviour
         StarAnimCount = 0;
 
         int index = 0;
-        for (int y = 0; y < 8; y++)
+        for (int y = 0; y < height; y++)
         {
-            for (int x = 0; x < 8; x++)
+            for (int x = 0; x < width; x++)
             {
                 BoardTile tile = BMPool.GetItem<BoardTile>("boardTile", boardContainer);
                 tile.transform.localPosition = new Vector3(HexaConst.TILE_GAP * x, HexaConst.TILE_GAP * y, 0f);
                 tile.transform.localScale = Vector3.one * HexaConst.TILE_SCALE;
                 HexaConst.BOARD_TYPE type = (HexaConst.BOARD_TYPE)_boardState[index][0];
                 int colorIndex = _boardState[index][1];
-                bool hasStar = _boardState[index][2] == 1 ? true : false;
-                bool hasShadow = _boardState[index][3] == 1 ? true : false;
-                tile.Init(type, colorIndex, hasStar, hasShadow);
+                bool hasBlock = _boardState[index][2] == 1;
+                bool hasStar = _boardState[index][3] == 1;
+                tile.Init(type, colorIndex, hasBlock, hasStar);
                 tile.Index = index;
                 tile.name = string.Format("Tile{0}({1},{2})", index, x, y);
                 tiles.Add(tile);
                 index++;
 
-                tile.gameObject.SetActive(type == HexaConst.BOARD_TYPE.EMPTY ? false : true);
+                tile.gameObject.SetActive(type != HexaConst.BOARD_TYPE.EMPTY);
             }
         }
 
@@ -221,7 +221,6 @@ public class Board : MonoBehaviour
                 } 
 
                 bt.RemoveBlock();
-                tiles[horizonRemoveableLines[i] * width + j].RemoveBlock();
             }
 
             // The data is already cleared at this point. This coroutine only plays the visual
@@ -243,23 +242,20 @@ public class Board : MonoBehaviour
                 } 
 
                 bt.RemoveBlock();
-                tiles[j * width + verticalRemoveableLines[i]].RemoveBlock();
             }     
             
             StartCoroutine(coRemoveVerticalLine(verticalRemoveableLines[i]));
         }
 
-        int removeScore = horizonRemoveableLines.Count + verticalRemoveableLines.Count;
-
-        removeLines.Add(removeScore);
+        removeLines.Add(horizonRemoveableLines.Count + verticalRemoveableLines.Count);
         return removeLines;
     }
 
-    IEnumerator coRemoveHorizonLine(int horizonRemoveableLines)
+    IEnumerator coRemoveHorizonLine(int row)
     {
         for(int i = 0; i < width; i++)
         {
-            BoardTile bt = tiles[horizonRemoveableLines * width + i];
+            BoardTile bt = tiles[row * width + i];
 
             // IsAnimateOn is reset right after GainStar. When a row and a column share a starred
             // cell, only whichever coroutine reaches it first launches the star.
@@ -275,11 +271,11 @@ public class Board : MonoBehaviour
         }
     }
 
-    IEnumerator coRemoveVerticalLine(int verticalRemoveableLines)
+    IEnumerator coRemoveVerticalLine(int column)
     {
         for(int i = 0; i < height; i++)
         {
-            BoardTile bt = tiles[i * width + verticalRemoveableLines];
+            BoardTile bt = tiles[i * width + column];
 
             if (bt.IsAnimateOn)
             {
@@ -623,7 +619,7 @@ public class Board : MonoBehaviour
     public List<BoardTile> GetMaxSquareTiles()
     {
         List<BoardTile> squareTiles = new List<BoardTile>();
-        List<BoardTile> checkSquareTiles = new List<BoardTile>();
+        List<BoardTile> checkSquareTiles;
         for (int y = 0; y < 5; y++)
         {
             for (int x = 0; x < 5; x++)
@@ -647,7 +643,7 @@ public class Board : MonoBehaviour
         {
             for (int x = _x; x < _x + 4; x++)
             {
-                BoardTile bt = tiles[y * 8 + x];
+                BoardTile bt = tiles[y * width + x];
                 if (bt.HasBlock)
                 {
                     squareTiles.Add(bt);
@@ -664,7 +660,7 @@ public class Board : MonoBehaviour
         {
             // Finishes any running tween first so the recorded rest position is not mid-shake. The
             // sequence's completion snaps the tile back to that position.
-            HOTween.Complete(bt.gameObject.transform);
+            HOTween.Complete(bt.transform);
            var  completePosition = bt.transform.localPosition;
             var sequence = new Sequence(new SequenceParms()
                 .OnComplete((TweenDelegate.TweenCallback)delegate
@@ -710,17 +706,17 @@ public class Board : MonoBehaviour
         vectorList.Add(new Vector3[] { Vector3.left, Vector3.up, Vector3.right });
         vectorList.Add(new Vector3[] { Vector3.left, Vector3.down, Vector3.right });
 
-        var list = vectorList[Random.Range(0, vectorList.Count)];
-        Vector3[] array = new Vector3[3]
+        var directions = vectorList[Random.Range(0, vectorList.Count)];
+        Vector3[] path = new Vector3[3]
         {
-            go.transform.localPosition + list[0] * size,
-            go.transform.localPosition + list[1] * size,
-            go.transform.localPosition + list[2] * size
+            go.transform.localPosition + directions[0] * size,
+            go.transform.localPosition + directions[1] * size,
+            go.transform.localPosition + directions[2] * size
         };
 
-        TweenParms val = new TweenParms().Prop("localPosition", new PlugVector3Path(array, PathType.Curved))
+        TweenParms parms = new TweenParms().Prop("localPosition", new PlugVector3Path(path, PathType.Curved))
                 .Ease(EaseType.Linear).Loops(1, LoopType.Yoyo);
-        seq.Append(HOTween.To(go.transform, dur, val));
+        seq.Append(HOTween.To(go.transform, dur, parms));
     }
 
 
@@ -738,15 +734,15 @@ public class Board : MonoBehaviour
         List<List<int>> targetLines = new List<List<int>>();
         foreach (int[] eachLine in _lines)
         {
-            List<int> notNullIndices = new List<int>();
+            List<int> filledIndices = new List<int>();
             foreach (int i in eachLine)
             {
                 if (tiles[i].HasBlock)
                 {
-                    notNullIndices.Add(i);
+                    filledIndices.Add(i);
                 }
             }
-            targetLines.Add(notNullIndices);
+            targetLines.Add(filledIndices);
         }
         return targetLines;
     }
@@ -780,8 +776,7 @@ public class Board : MonoBehaviour
         Vector3 screenPos = Scene.SceneCamera.WorldToScreenPoint(go.transform.position);
         Vector3 worldPos = cam.ScreenToWorldPoint(screenPos);
 
-        Vector3 destination = Vector3.zero;
-        destination = rotateRoot.position + Vector3.back * 5f;
+        Vector3 destination = rotateRoot.position + Vector3.back * 5f;
         worldPos.z = destination.z - 2;
         go.transform.position = worldPos;
 
@@ -796,19 +791,19 @@ public class Board : MonoBehaviour
         // minus a negative value), so the curve arcs before heading to the target.
         float randomXPoint = UnityEngine.Random.Range(0.5f, 2f);
         float randomYPoint = UnityEngine.Random.Range(-1f, -1.5f);
-        bool isRight = UnityEngine.Random.Range(0, 2) == 0 ? true : false;
+        bool isRight = UnityEngine.Random.Range(0, 2) == 0;
         if (!isRight)
         {
             randomXPoint *= -1f;
         }
 
-        Vector3[] array = new Vector3[2];
-        array[0] = new Vector3(worldPos.x + randomXPoint, worldPos.y - randomYPoint, worldPos.z);
-        array[1] = destination;
+        Vector3[] path = new Vector3[2];
+        path[0] = new Vector3(worldPos.x + randomXPoint, worldPos.y - randomYPoint, worldPos.z);
+        path[1] = destination;
 
         float insertTweenTime = UnityEngine.Random.Range(0f, 0.1f);
 
-        TweenParms val = new TweenParms().Prop("position", new PlugVector3Path(array, PathType.Curved))
+        TweenParms parms = new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved))
             .Ease(EaseType.Linear).OnComplete((TweenDelegate.TweenCallback)delegate
             {
                 if (OnArrivedStarPoint != null)
@@ -818,12 +813,12 @@ public class Board : MonoBehaviour
                 // Each arrival lowers StarAnimCount by one, matching the increment made when the
                 // line was cleared.
                 StarAnimCount--;
-                BMPool.Abandon(go.gameObject);
+                BMPool.Abandon(go);
             });
 
-        float speed = UnityEngine.Random.Range(1.2f, 1.5f);
-        sequence.Insert(insertTweenTime, HOTween.To(go.transform, speed,
-            val));
+        float duration = UnityEngine.Random.Range(1.2f, 1.5f);
+        sequence.Insert(insertTweenTime, HOTween.To(go.transform, duration,
+            parms));
         sequence.Play();
     }
 
@@ -832,8 +827,7 @@ public class Board : MonoBehaviour
         Vector3 screenPos = Scene.SceneCamera.WorldToScreenPoint(go.transform.position);
         Vector3 worldPos = cam.ScreenToWorldPoint(screenPos);
 
-        Vector3 destination = Vector3.zero;
-        destination = rotateRoot.position + Vector3.back * 5f;
+        Vector3 destination = rotateRoot.position + Vector3.back * 5f;
         worldPos.z = destination.z - 2;
         go.transform.position = worldPos;
 
@@ -846,19 +840,19 @@ public class Board : MonoBehaviour
 
         float randomXPoint = UnityEngine.Random.Range(0.5f, 2f);
         float randomYPoint = UnityEngine.Random.Range(-1f, -1.5f);
-        bool isRight = UnityEngine.Random.Range(0, 2) == 0 ? true : false;
+        bool isRight = UnityEngine.Random.Range(0, 2) == 0;
         if (!isRight)
         {
             randomXPoint *= -1f;
         }
 
-        Vector3[] array = new Vector3[2];
-        array[0] = new Vector3(worldPos.x + randomXPoint, worldPos.y - randomYPoint, worldPos.z);
-        array[1] = destination;
+        Vector3[] path = new Vector3[2];
+        path[0] = new Vector3(worldPos.x + randomXPoint, worldPos.y - randomYPoint, worldPos.z);
+        path[1] = destination;
 
         float insertTweenTime = UnityEngine.Random.Range(0f, 0.1f);
 
-        TweenParms val = new TweenParms().Prop("position", new PlugVector3Path(array, PathType.Curved))
+        TweenParms parms = new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved))
             .Ease(EaseType.Linear).OnComplete((TweenDelegate.TweenCallback)delegate
             {
                 if (OnArrivedStarPoint != null)
@@ -866,16 +860,16 @@ public class Board : MonoBehaviour
                     OnArrivedStarPoint();
                 }
                 StarAnimCount--;
-                BMPool.Abandon(go.gameObject);
+                BMPool.Abandon(go);
                 // starSequence adds 0.2s to each later star's flight, so stars launched in a row
                 // arrive one after another. It is reset to 0 when any star arrives, so the next
                 // star launched after that starts without the extra time.
                 starSequence = 0f;
             });
 
-        float speed = UnityEngine.Random.Range(1.2f, 1.5f);
-        sequence.Insert(insertTweenTime, HOTween.To(go.transform, speed + starSequence,
-            val));
+        float duration = UnityEngine.Random.Range(1.2f, 1.5f);
+        sequence.Insert(insertTweenTime, HOTween.To(go.transform, duration + starSequence,
+            parms));
         sequence.Play();
         starSequence += 0.2f;
     }
@@ -885,8 +879,7 @@ public class Board : MonoBehaviour
         Vector3 screenPos = Scene.SceneCamera.WorldToScreenPoint(go.transform.position);
         Vector3 worldPos = cam.ScreenToWorldPoint(screenPos);
 
-        Vector3 destination = Vector3.zero;
-        destination = rotateRoot.position + Vector3.back * 5f;
+        Vector3 destination = rotateRoot.position + Vector3.back * 5f;
         worldPos.z = destination.z - 2;
         go.transform.position = worldPos;
 
@@ -899,21 +892,21 @@ public class Board : MonoBehaviour
 
         float randomXPoint = UnityEngine.Random.Range(0.5f, 2f);
         float randomYPoint = UnityEngine.Random.Range(-1f, -1.5f);
-        bool isRight = UnityEngine.Random.Range(0, 2) == 0 ? true : false;
+        bool isRight = UnityEngine.Random.Range(0, 2) == 0;
         if (!isRight)
         {
             randomXPoint *= -1f;
         }
 
-        Vector3[] array = new Vector3[2];
-        array[0] = new Vector3(worldPos.x + randomXPoint, worldPos.y - randomYPoint, worldPos.z);
-        array[1] = destination;
+        Vector3[] path = new Vector3[2];
+        path[0] = new Vector3(worldPos.x + randomXPoint, worldPos.y - randomYPoint, worldPos.z);
+        path[1] = destination;
 
         // This path starts after 0.5-0.6s instead of 0-0.1s. starSequence grows by 0.5s per star
         // here and is never reset in this method.
         float insertTweenTime = UnityEngine.Random.Range(0.5f,0.6f);
 
-        TweenParms val = new TweenParms().Prop("position", new PlugVector3Path(array, PathType.Curved))
+        TweenParms parms = new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved))
              .Ease(EaseType.Linear).OnComplete((TweenDelegate.TweenCallback)delegate
             {
                 if (OnArrivedStarPoint != null)
@@ -921,12 +914,12 @@ public class Board : MonoBehaviour
                     OnArrivedStarPoint();
                 }
                 StarAnimCount--;
-                BMPool.Abandon(go.gameObject);
+                BMPool.Abandon(go);
             });
 
-        float speed = UnityEngine.Random.Range(1.2f, 1.5f);
-        sequence.Insert(insertTweenTime, HOTween.To(go.transform, speed + starSequence,
-            val));
+        float duration = UnityEngine.Random.Range(1.2f, 1.5f);
+        sequence.Insert(insertTweenTime, HOTween.To(go.transform, duration + starSequence,
+            parms));
         sequence.Play();
         starSequence += 0.5f;
     }

@@ -27,7 +27,7 @@ public class BoardTile : BMRecycler
 
     private string spriteType;
 
-    private bool isFaidOutAnimationPlaying;
+    private bool isFadeOutAnimationPlaying;
 
     public HexaConst.BOARD_TYPE BoardType
     {
@@ -131,7 +131,7 @@ public class BoardTile : BMRecycler
         {
             // The sprite name is the type prefix and the color name joined by an underscore, so
             // the sprite is "star_…" for a star cell and "block_…" otherwise.
-            string spriteName = string.Format("{0}_" + "{1}", spriteType, HexaConst.COLOR[colorIndex]);
+            string spriteName = string.Format("{0}_{1}", spriteType, HexaConst.COLOR[colorIndex]);
             tile.SetSprite(spriteName);
         }
 
@@ -142,7 +142,7 @@ public class BoardTile : BMRecycler
 
     public void ShowShadow(Block b)
     {
-        string spriteName = string.Format("{0}_" + "{1}", spriteType, HexaConst.COLOR[b.ColorIndex]);
+        string spriteName = string.Format("{0}_{1}", spriteType, HexaConst.COLOR[b.ColorIndex]);
         shadow.SetSprite(spriteName);
         // Color takes components from 0 to 1, so the 255s saturate to white; only the 0.5 alpha
         // makes the shadow half transparent.
@@ -160,18 +160,18 @@ public class BoardTile : BMRecycler
     {
         // A fade-out from an earlier clear would otherwise finish later and hide the tile that is
         // placed here.
-        if (isFaidOutAnimationPlaying)
+        if (isFadeOutAnimationPlaying)
         {
-            // The id must match the one given in AnimateFaidOutBlock, which is built from the
+            // The id must match the one given in AnimateFadeOutBlock, which is built from the
             // object name, so cells need distinct names.
-            HOTween.Kill("FaidOut" + this.name);
-            isFaidOutAnimationPlaying = false;
+            HOTween.Kill("FadeOut" + this.name);
+            isFadeOutAnimationPlaying = false;
         }
 
         this.colorIndex = b.ColorIndex;
         this.matchedColorIndex = b.ColorIndex;
 
-        string spriteName = string.Format("{0}_" + "{1}", spriteType, HexaConst.COLOR[colorIndex]);
+        string spriteName = string.Format("{0}_{1}", spriteType, HexaConst.COLOR[colorIndex]);
         tile.SetSprite(spriteName);
         tile.gameObject.SetActive(true);
         tile.color = Color.white;
@@ -196,7 +196,7 @@ public class BoardTile : BMRecycler
         if (!this.hasBlock)
         {
             crashContainer.gameObject.SetActive(true);
-            AnimateFaidOutBlock();
+            AnimateFadeOutBlock();
 
             BlockCrash crash =
                 BMPool.GetItem<BlockCrash>("crash_" + HexaConst.COLOR[matchedColorIndex] + "01", crashContainer);
@@ -214,7 +214,7 @@ public class BoardTile : BMRecycler
         if (!this.hasBlock)
         {
             crashContainer.gameObject.SetActive(true);
-            AnimateFaidOutBlock();
+            AnimateFadeOutBlock();
 
             BlockCrash crash =
                 BMPool.GetItem<BlockCrash>("crash_" + HexaConst.COLOR[matchedColorIndex] + "_continue", crashContainer);
@@ -231,14 +231,14 @@ public class BoardTile : BMRecycler
         // matchedColorIndex changes while colorIndex keeps the placed color, so
         // ClearHighlightBlock can restore it.
         this.matchedColorIndex = _colorIndex;
-        string spriteName = string.Format("{0}_" + "{1}", spriteType, HexaConst.COLOR[_colorIndex]);
+        string spriteName = string.Format("{0}_{1}", spriteType, HexaConst.COLOR[_colorIndex]);
         tile.SetSprite(spriteName);
     }
 
     public void ClearHighlightBlock()
     {
         this.matchedColorIndex = this.colorIndex;
-        string spriteName = string.Format("{0}_" + "{1}", spriteType, HexaConst.COLOR[colorIndex]);
+        string spriteName = string.Format("{0}_{1}", spriteType, HexaConst.COLOR[colorIndex]);
         tile.SetSprite(spriteName);
     }
 
@@ -248,7 +248,6 @@ public class BoardTile : BMRecycler
         // seconds.
         gray.gameObject.SetActive(true);
         var propColor = Color.white;
-        propColor.a = 1;
         var parms = new TweenParms()
             .Prop("color", propColor)
             .Ease(EaseType.Linear)
@@ -308,13 +307,13 @@ public class BoardTile : BMRecycler
         this.transform.localPosition = temp;
     }
 
-    private void AnimateFaidOutBlock()
+    private void AnimateFadeOutBlock()
     {
-        isFaidOutAnimationPlaying = true;
+        isFadeOutAnimationPlaying = true;
         var propColor = Color.white;
         propColor.a = 0f;
         var parms = new TweenParms()
-            .Id("FaidOut" + this.name)
+            .Id("FadeOut" + this.name)
             .Prop("color", propColor)
             .Ease(EaseType.Linear)
             .OnComplete(() =>
@@ -322,7 +321,7 @@ public class BoardTile : BMRecycler
                 // The tile is deactivated only when the fade completes; a kill in PlaceBlock skips
                 // this callback.
                 tile.gameObject.SetActive(false);
-                isFaidOutAnimationPlaying = false;
+                isFadeOutAnimationPlaying = false;
             })
             ;
 

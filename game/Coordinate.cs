@@ -62,37 +62,36 @@ public class Coordinate
 
     public Vector3 PuzzleToWorld(int _x, int _y, int _width, int _height)
     {
-        var sizeX = this.sizeX * this.tileScale;
-        var sizeY = this.sizeY * this.tileScale;
+        var cellWidth = this.sizeX * this.tileScale;
+        var cellHeight = this.sizeY * this.tileScale;
         var result = Vector3.zero;
         // Hex columns overlap, so each column is spaced by 0.75 of the cell width; with the
         // defaults that is 1.69 * 0.75 ≈ 1.27.
-        result.x = (_x - _width / 2f + 0.5f) * sizeX * 0.75f;
+        result.x = (_x - _width / 2f + 0.5f) * cellWidth * 0.75f;
         if (_x%2 == 0)
         {
             // With an even width the rows move down by a quarter cell, which offsets the half-cell
             // lift of odd columns and keeps the board centered.
             if (_width%2 == 0)
             {
-                result.y = (_y - (_height + 0.5f)/ 2f + 0.5f) * sizeY;                       
+                result.y = (_y - (_height + 0.5f)/ 2f + 0.5f) * cellHeight;                       
             }
             else
             {
-                result.y = (_y - _height / 2f + 0.5f) * sizeY;
+                result.y = (_y - _height / 2f + 0.5f) * cellHeight;
             }
         }
         else
         {
             if (_width%2 == 0)
             {
-                result.y = (_y - (_height + 0.5f)/ 2f + 0.5f) * sizeY + sizeY / 2;
+                result.y = (_y - (_height + 0.5f)/ 2f + 0.5f) * cellHeight + cellHeight / 2;
             }
             else
             {
-                result.y = (_y - _height / 2f + 0.5f) * sizeY + sizeY / 2;
+                result.y = (_y - _height / 2f + 0.5f) * cellHeight + cellHeight / 2;
             }
         }
-        result.z = 0.0f;
         return result;
     }
 }
