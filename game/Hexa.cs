@@ -303,12 +303,11 @@ public class Hexa : MonoBehaviour
             return;
         }
 
-        Vector3 scale = Vector3.one * 1f;
         // The grab setup runs once per drag, on the first drag frame.
         if (!selectedBlock.IsGrabed)
         {
             BMSoundHelper.Play("rotate");
-            AnimateSelectedBlockScale(scale, 0.2f);
+            AnimateSelectedBlockScale(Vector3.one, 0.2f);
             selectedBlock.SetEnableCollider(false);
             SetEnableNonSelectedBlocksCollider(false);
             selectedBlock.ActiveTilesDropShadow(true);
@@ -708,13 +707,13 @@ public class Hexa : MonoBehaviour
     // 선택된 블록을 제외한 나머지 블록들의 충돌처리를 설정
     private void SetEnableNonSelectedBlocksCollider(bool active)
     {
-        foreach (Block f in blockManager.Blocks)
+        foreach (Block b in blockManager.Blocks)
         {
-            if (f == selectedBlock)
+            if (b == selectedBlock)
             {
                 continue;
             }
-            f.SetEnableCollider(active);
+            b.SetEnableCollider(active);
         }
     }
 
@@ -976,7 +975,6 @@ public class Hexa : MonoBehaviour
     {
         Scene.Lock();
 
-        int length = 4;
         // Tiles from GetMaxSquareTiles are shaken, then cleared by RemoveRandomSquare, to free
         // space for the continue.
         var tiles = board.GetMaxSquareTiles();
@@ -1053,7 +1051,7 @@ public class Hexa : MonoBehaviour
                 // Four quarter turns bring the matrix back to where it started, so probing never
                 // leaves a block rotated. The loop keeps running after a hit so all four turns
                 // always happen.
-                for (int j = 0; j < 4; j++)
+                for (int j = 0; j < (int)Block.ROTATION.COUNT; j++)
                 {
                     blockManager.Blocks[i].RotateMatrix();
                     if (CheckCanPlaceCurrentBlocksOnBoard(blockManager.Blocks[i]) > 0)
@@ -1063,7 +1061,7 @@ public class Hexa : MonoBehaviour
                 }
                 // Stops at the first block that fits after some rotation and shows its hint.
                 // hintIndices then holds the first spot found during the probe.
-                if (result == true)
+                if (result)
                 {
                     ShowHintBlock();
                     break;
@@ -1097,9 +1095,7 @@ public class Hexa : MonoBehaviour
 
         // Percentage of BASIC tiles that hold a block, rounded down by integer division. Every
         // tile with a block counts, whatever its type. With 0 BASIC tiles the division throws.
-        int result = (hasBlockCount * 100) / basicTilecount;
-
-        return result;
+        return (hasBlockCount * 100) / basicTilecount;
     }
 
     private void SetLevel()
@@ -1202,33 +1198,33 @@ public class Hexa : MonoBehaviour
             // 타일 사이의 간격만큼 화면 좌표계에서 이동시킴
             Vector3 diff = selectedBlock.Tiles[0].transform.position - selectedBlock.Tiles[i].transform.position;
             Vector3 toPosition = cam.WorldToScreenPoint(item.transform.position - diff);
-            tk2dUIItem bt = tk2dUIManager.Instance.RaycastForUIItem(toPosition);
-            if (bt == null)
+            tk2dUIItem hitItem = tk2dUIManager.Instance.RaycastForUIItem(toPosition);
+            if (hitItem == null)
             {
                 return null;
             }
 
-            BoardTile btobj = bt.GetComponent<BoardTile>();
-            if (btobj == null)
+            BoardTile boardTile = hitItem.GetComponent<BoardTile>();
+            if (boardTile == null)
             {
                 return null;
             }
 
-            if (!btobj.IsEnable || btobj.HasBlock)
+            if (!boardTile.IsEnable || boardTile.HasBlock)
             {
                 return null;
             }
 
-            if (!btobj.CanPlaceBlock)
+            if (!boardTile.CanPlaceBlock)
             {
                 return null;
             }
             
             // Star and owner are written onto board tiles during dragging, so they can be set on
             // tiles where the block is never actually placed.
-            btobj.HasStar = selectedBlock.Tiles[i].HasStar;
-            btobj.OwnerBlock = selectedBlock.Tiles[i];
-            result.Add(btobj);
+            boardTile.HasStar = selectedBlock.Tiles[i].HasStar;
+            boardTile.OwnerBlock = selectedBlock.Tiles[i];
+            result.Add(boardTile);
         }
         return result;
     }
@@ -1300,9 +1296,8 @@ public class Hexa : MonoBehaviour
     public void ShowStartWord()
     {
         WordEffect obj = BMPool.GetItem<WordEffect>("wordEffect", scoreEffectContainer);
-        obj.transform.localPosition = Vector3.zero + Vector3.up * 3;
-        float scale = 1.3f;
-        obj.Show(scale);
+        obj.transform.localPosition = Vector3.up * 3;
+        obj.Show(1.3f);
     }
 
     private void UpdatePlayedCount()
@@ -1400,14 +1395,14 @@ public class Hexa : MonoBehaviour
     {
         Debugger.Assert(b != null, "CheckCanPlaceCurrentBlocksOnBoard : parameter b is null");
         int[,] matrix = b.Matrix;
-        int maxHeightIndex = matrix.GetLength(0);
-        int maxWidthIndex = matrix.GetLength(1);
+        int matrixHeight = matrix.GetLength(0);
+        int matrixWidth = matrix.GetLength(1);
 
         // 현재 블록의 행렬을 순회하며 블록이 있는 행렬의 인덱스만 리스트로 받아옴
         List<int> tileIndices = new List<int>();
-        for (int y = 0; y < maxHeightIndex; ++y)
+        for (int y = 0; y < matrixHeight; ++y)
         {
-            for (int x = 0; x < maxWidthIndex; ++x)
+            for (int x = 0; x < matrixWidth; ++x)
             {
                 if (matrix[y, x] == 0)
                 {
@@ -1429,12 +1424,12 @@ public class Hexa : MonoBehaviour
             // Width; the two agree only while the board is square. A tile is skipped when the
             // block's bounding box would run past the bottom or right edge, so Index + offset
             // below never leaves the tile list.
-            int totalHeight = (board.Tiles[i].Index / board.Height) + maxHeightIndex;
+            int totalHeight = (board.Tiles[i].Index / board.Height) + matrixHeight;
             if (totalHeight > board.Height)
             {
                 continue;
             }
-            int totalWidth = (board.Tiles[i].Index % board.Width) + maxWidthIndex;
+            int totalWidth = (board.Tiles[i].Index % board.Width) + matrixWidth;
             if (totalWidth > board.Width)
             {
                 continue;
@@ -1445,7 +1440,7 @@ public class Hexa : MonoBehaviour
                 // Flat index of the board tile under this block cell: anchor index plus the cell's
                 // row-major offset.
                 int index = board.Tiles[i].Index + tileIndices[j];
-                if (board.Tiles[index].CanPlaceBlock == false)
+                if (!board.Tiles[index].CanPlaceBlock)
                 {
                     result = false;
                     break;
@@ -1579,7 +1574,7 @@ public class Hexa : MonoBehaviour
         {
             // Each tile is saved as {type, colorIndex, hasBlock, hasStar}, in board.Tiles order.
             int type = (int)tile.BoardType;
-            int colorIndex = (int)tile.ColorIndex;
+            int colorIndex = tile.ColorIndex;
             int hasBlock = (tile.HasBlock ? 1 : 0);
             int hasStar = (tile.HasStar ? 1 : 0);
             result.Add(new int[] { type, colorIndex, hasBlock, hasStar });
@@ -1608,8 +1603,8 @@ public class Hexa : MonoBehaviour
             // Empty tray slots are stored as -1/-1 so slot positions match on load.
             if (block.State != RECYCLE_STATE.OCCUPIED)
             {
-                type = -1;
-                rotation = -1;
+                type = (int)HexaConst.BLOCK_TYPE.NONE;
+                rotation = (int)Block.ROTATION.NONE;
             }
             else
             {
@@ -1648,17 +1643,15 @@ public class Hexa : MonoBehaviour
     private void AnimateClearScoreFeedback()
     {
         ScoreEffectLine obj = BMPool.GetItem<ScoreEffectLine>("scoreEffectLine", scoreEffectContainer);
-        obj.transform.localPosition = Vector3.zero + Vector3.up * 1;
-        float scale = 2.6f;
-        obj.Show(CLEAR_BOARD_SCORE, scale);
+        obj.transform.localPosition = Vector3.up;
+        obj.Show(CLEAR_BOARD_SCORE, 2.6f);
     }
 
     private void AnimateClearWordEffect()
     {
         WordEffect obj = BMPool.GetItem<WordEffect>("wordEffect", scoreEffectContainer);
-        obj.transform.localPosition = Vector3.zero + Vector3.up * 3 + Vector3.back * 5;
-        float scale = 1.0f;
-        obj.ShowPerfect(scale);
+        obj.transform.localPosition = Vector3.up * 3 + Vector3.back * 5;
+        obj.ShowPerfect(1.0f);
     }
 
     private void AnimateWordEffect(int _removedLineCount)
@@ -1676,8 +1669,7 @@ public class Hexa : MonoBehaviour
         {
             obj.transform.position = scoreEffectPosition + Vector3.up * 1.75f + Vector3.back * 5;
         }
-        float scale = 1f;
-        obj.Show(_removedLineCount, scale);
+        obj.Show(_removedLineCount, 1f);
     }
 
     // boardClear
@@ -1706,24 +1698,23 @@ public class Hexa : MonoBehaviour
     {
         BMSoundHelper.Play("newbest");
         NewBestScore obj = BMPool.GetItem<NewBestScore>("NewBestScore", scoreEffectContainer);
-        obj.transform.localPosition = Vector3.zero + Vector3.up * 6;
-        float scale = 2f;
-        obj.Show(scale, this);
+        obj.transform.localPosition = Vector3.up * 6;
+        obj.Show(2f, this);
     }
 
 
     // blockscale
-    private void AnimateSelectedBlockScale(Vector3 scale, float animatSec = 0.2f)
+    private void AnimateSelectedBlockScale(Vector3 scale, float animateSec = 0.2f)
     {
         // Any running scale tween on this block is completed first so two tweens don't fight.
-        int so = selectedBlock.GetInstanceID();
-        HOTween.Complete(so);
+        int tweenId = selectedBlock.GetInstanceID();
+        HOTween.Complete(tweenId);
         TweenParms parms = new TweenParms()
             .Prop("localScale", scale)
-            .IntId(so)
+            .IntId(tweenId)
             .Ease(EaseType.EaseOutQuad);
 
-        HOTween.To(selectedBlock.transform, animatSec, parms);
+        HOTween.To(selectedBlock.transform, animateSec, parms);
     }
 
     private IEnumerator CoAnimateGameOverEffect()
@@ -1753,7 +1744,7 @@ public class Hexa : MonoBehaviour
         newBestImage.gameObject.SetActive(true);
         newBestImage.transform.localScale = Vector3.zero;
         TweenParms parms = new TweenParms()
-            .Prop("localScale", Vector3.one * 1f)
+            .Prop("localScale", Vector3.one)
             .Ease(EaseType.EaseInOutBack);
 
         HOTween.To(newBestImage.transform, 0.5f, parms);
