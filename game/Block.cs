@@ -55,7 +55,7 @@ public class Block : BMRecycler {
 		set;
 	}
 
-	public bool IsGrabed {
+	public bool IsGrabbed {
 		get;
 		set;
 	}
@@ -99,7 +99,7 @@ public class Block : BMRecycler {
     {
         this.tiles.Clear();
 		this.type = _type;
-		this.IsGrabed = false;
+		this.IsGrabbed = false;
 		this.rotation = _rotation;
 
 		if(this.rotation == ROTATION.NONE)
@@ -109,8 +109,8 @@ public class Block : BMRecycler {
         int[,] shape = HexaConst.BLOCK_SHAPES[(int)_type];
 		this.colorIndex = (int)_type;
 
-		string tile = string.Format ("block_{0}", HexaConst.COLOR [this.colorIndex]);
-		string tileWithStar = string.Format ("star_{0}", HexaConst.COLOR [this.colorIndex]);
+		string tileSprite = string.Format ("block_{0}", HexaConst.COLOR [this.colorIndex]);
+		string starSprite = string.Format ("star_{0}", HexaConst.COLOR [this.colorIndex]);
 
 		int height = shape.GetLength (0);
         int width = shape.GetLength(1);
@@ -142,13 +142,13 @@ public class Block : BMRecycler {
 					// Rand(0,100) is compared against the rate, so a rate of 60 gives about a 60%
 					// chance of a star.
 					if (rand < this.starGenRate) {
-						newTile.SetSprite (tileWithStar);
+						newTile.SetSprite (starSprite);
 						newTile.HasStar = true;
 					} else {
-						newTile.SetSprite (tile);
+						newTile.SetSprite (tileSprite);
 					}
 				} else {
-					newTile.SetSprite (tile);
+					newTile.SetSprite (tileSprite);
 				}
 
 				newTile.SetColor (Color.white);
@@ -245,7 +245,7 @@ public class Block : BMRecycler {
 
 	public void RotateMatrix() {
 		// Rotation wraps through A0 to A270 and never returns to NONE.
-		rotation = (ROTATION)((((int) rotation) + 1) % 4);
+		rotation = (ROTATION)((((int) rotation) + 1) % (int)ROTATION.COUNT);
 		this.matrix = this.RotateMatrixCounterClockwise(this.matrix);
 	}
 
@@ -278,7 +278,7 @@ public class Block : BMRecycler {
 
 		// The rotation and matrix change at once, while the tween is still running, so rule checks
 		// see the new shape before the animation ends.
-		this.rotation = (Block.ROTATION)((((int) this.rotation) + 1) % 4);
+		this.rotation = (Block.ROTATION)((((int) this.rotation) + 1) % (int)ROTATION.COUNT);
 		this.matrix = this.RotateMatrixCounterClockwise(this.matrix);
 	}
 	
@@ -286,8 +286,7 @@ public class Block : BMRecycler {
 		// Rotate tiles immediately
 		foreach(BlockTile tile in this.tiles) {
 			// Tiles counter-rotate +90 to offset the block's -90, so their sprites stay upright.
-			Vector3 to2 = new Vector3 (tile.transform.localEulerAngles.x, tile.transform.localEulerAngles.y, tile.transform.localEulerAngles.z + 90f);
-			tile.transform.localEulerAngles = to2;
+			tile.transform.localEulerAngles = new Vector3 (tile.transform.localEulerAngles.x, tile.transform.localEulerAngles.y, tile.transform.localEulerAngles.z + 90f);
 		}
 	}
 
@@ -329,7 +328,6 @@ public class Block : BMRecycler {
 	{
 		indicatorAppear.gameObject.SetActive(false);
 
-		Color originColor = this.indicator.color;
 		this.indicator.gameObject.transform.localEulerAngles = Vector3.zero;
 		this.indicator.gameObject.SetActive(false);
 
@@ -343,7 +341,7 @@ public class Block : BMRecycler {
 
 	private void OnMouseDown() {
 		// Ignores presses from anything but the primary button.
-		if (Input.GetMouseButton (0) == false) {
+		if (!Input.GetMouseButton (0)) {
 			return;
 		}
 
@@ -357,7 +355,7 @@ public class Block : BMRecycler {
 	}
 
 	private void OnMouseUp() {
-		if (Input.GetMouseButtonUp (0) == false) {
+		if (!Input.GetMouseButtonUp (0)) {
 			return;
 		}
 

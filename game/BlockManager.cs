@@ -19,7 +19,7 @@ public class BlockManager : MonoBehaviour {
     private Transform blockContainer;
 	#endregion
 
-    #region const variableconst 
+    #region const
     private const int DEFAULT_BLOCK_COUNT = 3;
     #endregion
 
@@ -316,7 +316,7 @@ public class BlockManager : MonoBehaviour {
     {
         // Roll 0..99 against cumulative weights; a row like {40,30,20,10} gives L1 for rolls 0..39
         // and L2 for 40..69.
-        int rt = BMCommon.BMTool.Rand(0, 100);
+        int roll = BMCommon.BMTool.Rand(0, 100);
 
         // If the row's weights sum to 100 or less and the roll misses every band, COUNT is
         // returned.
@@ -349,7 +349,7 @@ public class BlockManager : MonoBehaviour {
         {
             sum += table[i];
 
-            if (rt < sum)
+            if (roll < sum)
             {
                 bd = (HexaConst.BLOCK_DIFFICULTY)i;
                 break;
@@ -364,14 +364,10 @@ public class BlockManager : MonoBehaviour {
     /// </summary>
     HexaConst.BLOCK_TYPE GetRandomBlockType(HexaConst.BLOCK_DIFFICULTY bd)
     {
-        HexaConst.BLOCK_TYPE ret = HexaConst.BLOCK_TYPE.NONE;
-
         /// 유저 난이도에 따라..
         int level = DataContainer<Data.Root>.Data.gameData.record.placedBlockCount/3 + 1;
 
         List<HexaConst.BLOCK_TYPE> candidates = new List<HexaConst.BLOCK_TYPE>();
-
-        int rt = 0;
 
         switch (bd)
         {
@@ -430,10 +426,7 @@ public class BlockManager : MonoBehaviour {
         }
 
         // Each candidate is equally likely within the chosen size band.
-        rt = BMCommon.BMTool.Rand(0, candidates.Count);
-        ret = candidates[rt];
-
-        return ret;
+        return candidates[BMCommon.BMTool.Rand(0, candidates.Count)];
     }
 
     /// <summary>
@@ -441,14 +434,14 @@ public class BlockManager : MonoBehaviour {
     /// </summary>
     private void ExceptSameBlock()
     {
-        if (blocks.Count < 3)
+        if (blocks.Count < DEFAULT_BLOCK_COUNT)
             return;
 
         // Compares with blocks[0], so the check only works while the row holds exactly three
         // pieces.
         int same_cnt = blocks.FindAll(b => b.Type == blocks[0].Type).Count;
 
-        if (same_cnt == 3)
+        if (same_cnt == DEFAULT_BLOCK_COUNT)
         {
             int index = blocks.Count - 1;
             blocks[index].Abandon();
@@ -466,10 +459,10 @@ public class BlockManager : MonoBehaviour {
     /// </summary>
     private void CheckValidateBlock()
     {
-        int w_cnt = blocks.FindAll(b => b.Type == HexaConst.BLOCK_TYPE.T9_1).Count;
+        int t9Count = blocks.FindAll(b => b.Type == HexaConst.BLOCK_TYPE.T9_1).Count;
 
         // At most one T9_1 piece may appear per set; the whole set is redrawn until that holds.
-        while (w_cnt > 1)
+        while (t9Count > 1)
         {
             ClearBlocks();
 
@@ -479,7 +472,7 @@ public class BlockManager : MonoBehaviour {
                 ExceptSameBlock();
             }
             
-            w_cnt = blocks.FindAll(b => b.Type == HexaConst.BLOCK_TYPE.T9_1).Count;
+            t9Count = blocks.FindAll(b => b.Type == HexaConst.BLOCK_TYPE.T9_1).Count;
         }
     }
 	#endregion

@@ -304,7 +304,7 @@ public class Hexa : MonoBehaviour
         }
 
         // The grab setup runs once per drag, on the first drag frame.
-        if (!selectedBlock.IsGrabed)
+        if (!selectedBlock.IsGrabbed)
         {
             BMSoundHelper.Play("rotate");
             AnimateSelectedBlockScale(Vector3.one, 0.2f);
@@ -315,7 +315,7 @@ public class Hexa : MonoBehaviour
             //선택한 블록만 잡을 수 있도록 다른 블록들의 트윈을 전부 완료시킴
             CompleteAllBlocksAllTweens();
             selectedBlock.AnimateTileScale(0.86f);
-            selectedBlock.IsGrabed = true;
+            selectedBlock.IsGrabbed = true;
         }
 
         selectedBlock.transform.position = GetSelectedBlockPickUpPos();
@@ -734,7 +734,7 @@ public class Hexa : MonoBehaviour
     {
         Debugger.Assert(targetTiles != null, "CoPlaceToBoard : parameter targetTiles is null");
 
-        selectedBlock.IsGrabed = false;
+        selectedBlock.IsGrabbed = false;
 
         // Input stays locked through scoring, refill and end-of-game checks. Every path that
         // leaves this coroutine, including the tutorial exit, unlocks again.
@@ -1487,7 +1487,7 @@ public class Hexa : MonoBehaviour
     /// </summary>
     private void ResetSelectedBlock()
     {
-        selectedBlock.IsGrabed = false;
+        selectedBlock.IsGrabbed = false;
         Color color = Color.white;
         if (CheckCanPlaceCurrentBlocksOnBoard(selectedBlock) <= 0)
         {

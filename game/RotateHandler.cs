@@ -41,7 +41,7 @@ public class RotateHandler : MonoBehaviour
     /// With GaugeCount 13 this is 2: one full charge is shown on the button and the rest on the
     /// badge.
     /// </summary>
-    public int RotateChargeCount{ get { return (GaugeCount - 1)/6; } }
+    public int RotateChargeCount{ get { return (GaugeCount - 1)/FULL_CHARGE_COUNT; } }
     public bool IsPossibleRotate { get { return GaugeCount >= FULL_CHARGE_COUNT; } }
     public bool IsRotateMode{ get; set; }
 
@@ -86,14 +86,12 @@ public class RotateHandler : MonoBehaviour
 
     public void StartIndicator()
     {
-        Holoville.HOTween.Sequence motion = null;
-
         foreach ( var block in blockManager.Blocks )
         {
             if(block.State != RECYCLE_STATE.OCCUPIED) continue;
 			
-            motion = block.AnimateIndicator();
-            if ( null != motion ){
+            Holoville.HOTween.Sequence motion = block.AnimateIndicator();
+            if ( motion != null ){
                 motion.Play();}
         }
     }
@@ -141,7 +139,7 @@ public class RotateHandler : MonoBehaviour
     {
         // Reads the current shader angle so the animation continues from where the gauge is drawn
         // now.
-        float nextAngle = progress.material.GetFloat("_Angle"); 
+        float fromAngle = progress.material.GetFloat("_Angle"); 
         float nextValue = 0.0f;
 
         // A full charge shows 100 instead of wrapping back to 0.
@@ -155,8 +153,8 @@ public class RotateHandler : MonoBehaviour
 
         // When the count wrapped into a new charge, the animation restarts from empty rather than
         // running backwards.
-        if(nextAngle > nextValue) nextAngle = 0.0f;
-        progress.GetComponent<AngleAnimation>().Do(progress, nextAngle, nextValue, 0.5f);
+        if(fromAngle > nextValue) fromAngle = 0.0f;
+        progress.GetComponent<AngleAnimation>().Do(progress, fromAngle, nextValue, 0.5f);
 
         rotateButtonActive.SetActive(IsPossibleRotate);
         rotateButtonInactive.SetActive(!IsPossibleRotate);

@@ -46,14 +46,14 @@ public class tk2dStretch : MonoBehaviour {
 	private Bounds GetRenderBound(GameObject go) {
 		// The bounds start at the object's position with zero size, so that point is always
 		// included even when no renderer is found.
-		Bounds _bound = new Bounds (go.transform.position, Vector3.zero);
+		Bounds bounds = new Bounds (go.transform.position, Vector3.zero);
 		
 		Renderer[] renderers = go.GetComponentsInChildren<Renderer>();
 
 		foreach (Renderer r in renderers) {
-			_bound.Encapsulate(r.bounds);
+			bounds.Encapsulate(r.bounds);
 		}
 
-		return _bound;
+		return bounds;
 	} 
 }
