@@ -9,8 +9,7 @@ public class CommonFunc : MonoBehaviour
 	static Action<string[]> agh;
 	public static float BannerHeightInWorld(tk2dCamera tk2dCam)
 	{
-		Camera cam = tk2dCam.ScreenCamera;
-		return BannerHeightInWorld(cam);
+		return BannerHeightInWorld(tk2dCam.ScreenCamera);
 	}
 
 	/// <summary>
@@ -65,10 +64,10 @@ public class CommonFunc : MonoBehaviour
 	/// </summary>
 	public static object FindColoredObject(GameObject go)
 	{
-		if(go.gameObject.GetComponent<Renderer>() == null) {
+		if(go.GetComponent<Renderer>() == null) {
 			return null;
 		}
-		if(go.gameObject.GetComponent<Renderer>().sharedMaterial == null) {
+		if(go.GetComponent<Renderer>().sharedMaterial == null) {
 			return null;
 		}
 		//check sprite

@@ -21,16 +21,16 @@ public class HexaAlarm : MonoBehaviour
         // later only the long-range set is kept.
         if(elapsedFromInstall.Days <= 7)
         {
-            Register1();
-            Register2();
+            RegisterFirstWeekAlarms();
+            RegisterLongRangeAlarms();
         }
         else
         {
-            Register2();
+            RegisterLongRangeAlarms();
         }
     }
     
-    public static void Register1()
+    public static void RegisterFirstWeekAlarms()
     {
         int enable = PlayerPrefs.GetInt("Setting.enableNotice", 1);
         if (enable == 0) return;
@@ -75,7 +75,7 @@ public class HexaAlarm : MonoBehaviour
         }
     }
 
-    public static void Register2()
+    public static void RegisterLongRangeAlarms()
     {
         int enable = PlayerPrefs.GetInt("Setting.enableNotice", 1);
         if (enable == 0) return;
@@ -131,12 +131,11 @@ public class HexaAlarm : MonoBehaviour
     static DateTime GetFireTickAfterDays(int days)
     {
         // Uses local time, so the reminder lands at 20:00 on the device clock.
-        DateTime date = DateTime.Now;
-        date = date.AddDays(days);
+        DateTime date = DateTime.Now.AddDays(days);
         // Random.Range with ints excludes the upper bound, giving a minute from 0 to 15.
-        int randomMinuite = Random.Range(0, 16);
+        int randomMinute = Random.Range(0, 16);
         // Drops the time of day so that only the calendar day is kept from the offset.
-        return new DateTime(date.Year, date.Month, date.Day, DAILY_ALARM_HOUR, randomMinuite, 0);
+        return new DateTime(date.Year, date.Month, date.Day, DAILY_ALARM_HOUR, randomMinute, 0);
     }
 
     public static void AllUnRegister()

@@ -44,8 +44,7 @@ public class PausePopupHandler : MonoBehaviour, IPopupWnd
         sfxToggle.IsOn = BMSoundHelper.EnableSFX;
         noticeToggle.IsOn = PlayerPrefs.GetInt("Setting.enableNotice", 1) != 0;
 
-        string version = PriveLio.NativeInterface.GetBundleVersion();
-        this.version.text = string.Format("v{0}", version);
+        this.version.text = string.Format("v{0}", PriveLio.NativeInterface.GetBundleVersion());
     }
 
     public void OnLeavePopup()
@@ -106,9 +105,7 @@ public class PausePopupHandler : MonoBehaviour, IPopupWnd
         // afterwards.
         renderTextureCamera.gameObject.SetActive(true);
 
-        Texture2D texture2d = null;
-
-        texture2d = renderTextureCamera.BuildTexture2D();
+        Texture2D texture2d = renderTextureCamera.BuildTexture2D();
         if (null == texture2d)
         {
             Debug.Log("Fail to Build Texture2D");

@@ -236,33 +236,33 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
     }
 
     /// <summary>
-    /// Toggles between data sets A and B. Any other postfix leaves setA empty, which is then set,
+    /// Toggles between data sets A and B. Any other postfix leaves nextPostfix empty, which is then set,
     /// reloaded and stored as is.
     /// </summary>
     private void OnClickDataSet()
     {
         /// data set a,b를 바꾸는 버튼
         /// 현재 데이타 셋이 a면 b로, b면 a 로 바꾸고 data를 리로드 시킨 뒤 restart
-        string setA = string.Empty;
+        string nextPostfix = string.Empty;
         switch (DataContainer<Data.Root>.GetPostfix())
         {
             case "A":
             {
-                setA = "B";
+                nextPostfix = "B";
                 break;
             }
             case "B":
             {
-                setA = "A";
+                nextPostfix = "A";
                 break;
             }
         }
 
         // Order matters: set the postfix, reload data, persist the choice, refresh the label, then
         // restart on the new data.
-        DataContainer<Data.Root>.SetPostfix(setA);
+        DataContainer<Data.Root>.SetPostfix(nextPostfix);
         DataContainer<Data.Root>.Reload();
-        PlayerPrefs.SetString("DATA_SET",setA);
+        PlayerPrefs.SetString("DATA_SET",nextPostfix);
         OnDataSetChanged();
 
         // restart
@@ -276,7 +276,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
     {
         if(PriveLio.Profile.IsEnableCheat)
         {
-            this.playInfo.gameObject.SetActive(!this.playInfo.gameObject.activeSelf);
+            this.playInfo.SetActive(!this.playInfo.activeSelf);
         }
     }
 }

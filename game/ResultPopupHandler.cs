@@ -77,9 +77,7 @@ public class ResultPopupHandler : MonoBehaviour, IPopupWnd
 
         renderTextureCamera.gameObject.SetActive(true);
 
-        Texture2D texture2d = null;
-
-        texture2d = renderTextureCamera.BuildTexture2D();
+        Texture2D texture2d = renderTextureCamera.BuildTexture2D();
         if (null == texture2d)
         {            
             Debug.Log("Fail to Build Texture2D");

@@ -14,7 +14,7 @@ public class ScoreEffectLine : BMRecycler {
 	}
 	
 	private void SetLabel(int _score) {
-		label.text = string.Format ("+{0}", _score.ToString ());
+		label.text = string.Format ("+{0}", _score);
 	}
 
 	private void SetColor(Color _color) {

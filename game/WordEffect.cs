@@ -28,27 +28,27 @@ public class WordEffect : BMRecycler {
 	}
 
 	public void ShowPerfect(float _scale) {
-		image.SetSprite(string.Format("text_{0}", "perfect"));
+		image.SetSprite("text_perfect");
 		SetColor(Color.white);
 		Animate(_scale, EaseType.EaseOutBack);
 	}
 
 	void SetWord(int _removedLineCount) {
-		string index;
+		string word;
 
 		// 2줄은 "nice", "great", "good" 중 하나
 		// 3줄은 "super", "lovely" 중 하나
 		// 그 외에는 "fantastic", "goodjob" 중 하나
 
 		if(_removedLineCount == 2) {
-			index = WORDS1[Random.Range(0, WORDS1.Length)];
+			word = WORDS1[Random.Range(0, WORDS1.Length)];
 		} else if(_removedLineCount == 3) {
-			index = WORDS2[Random.Range(0, WORDS2.Length)];
+			word = WORDS2[Random.Range(0, WORDS2.Length)];
 		} else {
-			index = WORDS3[Random.Range(0, WORDS3.Length)];
+			word = WORDS3[Random.Range(0, WORDS3.Length)];
 		}
 
-		image.SetSprite(string.Format("text_{0}", index));
+		image.SetSprite(string.Format("text_{0}", word));
 	}
 
 	void SetColor(Color _color) {
