@@ -148,7 +148,7 @@ public static class SceneBuilder
             foreach (var f in t.GetFields(F | BindingFlags.DeclaredOnly))
             {
                 Type ft = f.FieldType;
-                if ((UnityEngine.Object)(f.GetValue(c) as UnityEngine.Object) != null) continue;
+                if (f.GetValue(c) as UnityEngine.Object != null) continue;
                 if (ft != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(ft) || ft.Assembly == typeof(Hexa).Assembly)) continue;
                 object v = cam;
                 if (ft != typeof(Camera))

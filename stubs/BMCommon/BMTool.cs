@@ -88,16 +88,16 @@ namespace BMCommon
         class Builder
         {
             readonly List<Vector3> v = new List<Vector3>();
-            readonly float w, c;
-            public Builder(float w, float c) { this.w = w; this.c = c; }
+            readonly float lineWidth, border;
+            public Builder(float lineWidth, float border) { this.lineWidth = lineWidth; this.border = border; }
 
             public void Run(Vector2 from, Vector2 to, Vector2 n, bool convexFrom, bool convexTo)
             {
                 float len = (float)Math.Sqrt((to.x - from.x) * (to.x - from.x) + (to.y - from.y) * (to.y - from.y));
                 Vector2 d = len > 0f ? (to - from) * (1f / len) : Vector2.zero;
-                from -= d * (convexFrom ? c + w / 2f : w / 2f - c);
-                to += d * (convexTo ? c + w / 2f : w / 2f - c);
-                Vector2 inner = n * (c - w / 2f), outer = n * (c + w / 2f);
+                from -= d * (convexFrom ? border + lineWidth / 2f : lineWidth / 2f - border);
+                to += d * (convexTo ? border + lineWidth / 2f : lineWidth / 2f - border);
+                Vector2 inner = n * (border - lineWidth / 2f), outer = n * (border + lineWidth / 2f);
                 V(from + inner); V(from + outer); V(to + outer); V(to + inner);
             }
 

@@ -36,11 +36,10 @@ namespace Holoville.HOTween
             Goto(elapsed);
         }
 
-        // Puts the component at position p; completes it (end state, then OnComplete) once p reaches the end.
-        internal void Goto(float p)
+        // Puts the component at position t; completes it (end state, then OnComplete) once t reaches the end.
+        internal void Goto(float t)
         {
             if (killed || isComplete) return;
-            float t = p;
             if (t < 0) return;
             if (!started) { started = true; Startup(); }
             float d = duration;

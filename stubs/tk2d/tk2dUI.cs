@@ -8,7 +8,7 @@ public class tk2dUIItem : MonoBehaviour
     public GameObject sendMessageTarget;
     public string SendMessageOnClickMethodName;
 
-    void Awake() { var _ = tk2dUIManager.Instance; }
+    void Awake() { _ = tk2dUIManager.Instance; }
 }
 
 // Lives on the same object as a tk2dUIItem; a tap flips IsOn and sends SendMessageOnToggleMethodName(this).
