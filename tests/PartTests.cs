@@ -6,7 +6,8 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// One test per job 12-19 and 21-24 of shared/JOBS.md: popups through the scene the start builds, the rest on the engine stand-in.
+// The popups, data set switch and reminders through the scene the start builds; the game data file and the helper
+// components (CommonFunc, DashBound, tk2dStretch, Coordinate) on the engine stand-in.
 public class PartTests : GameTest
 {
     // The captured output since the last call.
@@ -47,7 +48,7 @@ public class PartTests : GameTest
     }
 
     [Fact]
-    public void Job12_PausePopup()
+    public void PausePopup()
     {
         Start();
         Tap("Pause");
@@ -85,7 +86,7 @@ public class PartTests : GameTest
     }
 
     [Fact]
-    public void Job13_BackKeyAndQuit()
+    public void BackKeyAndQuit()
     {
         Start();
         Escape();
@@ -107,7 +108,7 @@ public class PartTests : GameTest
     }
 
     [Fact]
-    public void Job14_HavingFunRateUsFeedback()
+    public void HavingFunRateUsFeedback()
     {
         Start();
         Scene.ShowPopup("HavingFunPopup");
@@ -125,7 +126,7 @@ public class PartTests : GameTest
     }
 
     [Fact]
-    public void Job15_ResultPopupActions()
+    public void ResultPopupActions()
     {
         Start();
         var results = Show("ResultPopup", new object[] { 120, 345, false });
@@ -145,7 +146,7 @@ public class PartTests : GameTest
     }
 
     [Fact]
-    public void Job16_RewardAdAndWarningPopups()
+    public void RewardAdAndWarningPopups()
     {
         Start();
         Assert.Equal(true, Answer("RewardAdPopup", () => Tap("Watch")));
@@ -157,7 +158,7 @@ public class PartTests : GameTest
     }
 
     [Fact]
-    public void Job17_DataSetSwitchAndPlayInfo()
+    public void DataSetSwitchAndPlayInfo()
     {
         string cheat = Environment.GetEnvironmentVariable("HEXA_CHEAT");
         try
@@ -191,7 +192,7 @@ public class PartTests : GameTest
     }
 
     [Fact]
-    public void Job18_DailyReminders()
+    public void DailyReminders()
     {
         Start();
         var keys = Enumerable.Range(1, 7).Select(d => "Daily1_" + d).Concat(new[] { 1, 3, 5, 7, 14, 21 }.Select(d => "Daily2_" + d));
@@ -231,7 +232,7 @@ public class PartTests : GameTest
     }
 
     [Fact]
-    public void Job19_GameDataFile()
+    public void GameDataFile()
     {
         Engine.Reset();
         var gd = new Data.GameData { key = "k", difficulty_easy = new[] { new byte[] { 1, 2 } }, difficulty_hard = new[] { new byte[] { 3 } },
@@ -264,7 +265,7 @@ public class PartTests : GameTest
     }
 
     [Fact]
-    public void Job21_CommonFunc()
+    public void CommonFuncStoreFadesBouncesAndIndicator()
     {
         Engine.Reset();
         bool? paid = null;
@@ -297,7 +298,7 @@ public class PartTests : GameTest
     }
 
     [Fact]
-    public void Job22_DashBound()
+    public void DashBoundOutlinesCellsOrRectAndScrolls()
     {
         Engine.Reset();
         var go = new GameObject("dash");
@@ -323,7 +324,7 @@ public class PartTests : GameTest
     }
 
     [Fact]
-    public void Job23_tk2dStretch()
+    public void Tk2dStretchCoversTheScreen()
     {
         Engine.Reset();
         try
@@ -345,7 +346,7 @@ public class PartTests : GameTest
     }
 
     [Fact]
-    public void Job24_Coordinate()
+    public void CoordinateMapsCellsToGridAndWorld()
     {
         Coordinate c = BlockCoordinate.coordinate;
         for (int i = 0; i < 81; i++) Assert.Equal(i, c.PuzzleToIndex(c.IndexToPuzzle(i)));

@@ -5,8 +5,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// One test per job of shared/JOBS.md, through the scene the start builds.
-public class JobTests : GameTest
+// The game played through the scene the start builds: start, new game, drag and drop, lines and score, refill, stars and
+// rotation, hints, game over, continue, save and resume, tutorial, app pause.
+public class PlayTests : GameTest
 {
     // Nothing fits after an upright T3_2 on tile 0 (no 1x5 run, no 3x3 hole, no full line); the densest 4x4 is x 2-5, y 0-3.
     static readonly string[] Stuck = { "...o..o.", "..o..o..", "..o..o..", "..o..o..", "..o..o..", "..o..o..", "..o..o..", "..o..o.." };
@@ -61,7 +62,7 @@ public class JobTests : GameTest
         .Append(Label("currentScoreLabel"));
 
     [Fact]
-    public void Job01_StartPlaysTutorialFirstThenNewGameWithLabelsAndMusic()
+    public void StartPlaysTutorialFirstThenNewGameWithLabelsAndMusic()
     {
         Start(tutorialCleared: false);
         Assert.True(hexa.tutorialManager.IsOn);
@@ -78,7 +79,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job02_NewGameSweepsInTheBoardAndDealsAScriptedSet()
+    public void NewGameSweepsInTheBoardAndDealsAScriptedSet()
     {
         Start();
         OpenPlayInfo();
@@ -114,7 +115,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job03_DraggedBlockFollowsShadowsAndDropsOrSlidesBack()
+    public void DraggedBlockFollowsShadowsAndDropsOrSlidesBack()
     {
         Start();
         Setup(new[] { "o" }, 0, 1, 8);
@@ -134,14 +135,14 @@ public class JobTests : GameTest
             Vector3 seat = b.transform.position;
             Press(b); Move(target); Release(target);
             Assert.True(Near(seat, b.transform.position));
-            Assert.Equal(0.5f, b.transform.localScale.x, 2);
+            Assert.Equal(HexaConst.BLOCK_GEN_SIZE.x, b.transform.localScale.x, 2);
             Assert.Equal(RECYCLE_STATE.OCCUPIED, b.State);
         }
         Assert.Equal(5, hexa.board.Tiles.Count(t => t.HasBlock));
     }
 
     [Fact]
-    public void Job04_LinesScoreAndAClearedBoardGivesPerfect()
+    public void LinesScoreAndAClearedBoardGivesPerfect()
     {
         Start(r => r.bestScore = 20);
         Setup(new[] { ".ooooooo", ".ooooooo", "", "", "", "", "", ".ooooooo" }, 0, 2, 0);
@@ -163,7 +164,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job05_EveryThirdPlacementRefillsAndPlayInfoShowsProgress()
+    public void EveryThirdPlacementRefillsAndPlayInfoShowsProgress()
     {
         string[] board = { "oo", "ooooooo.", "ooooooo.", "ooooooo.", "ooooooo.", "", "", "" };
         Resume(40, 3, board, new[] { 0, 0, 0 }, playTime: 125);
@@ -182,7 +183,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job06_StarsChargeRotateAndATurnedBlockPlacesTurned()
+    public void StarsChargeRotateAndATurnedBlockPlacesTurned()
     {
         Start();
         Setup(new string[0], 0, 1, 0);
@@ -206,7 +207,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job07_OneSpotLeftIsHintedAndHintedAgainAfter20Seconds()
+    public void OneSpotLeftIsHintedAndHintedAgainAfter20Seconds()
     {
         Start();
         Setup(new[] { "ooooooo.", "oooooo.o", "ooooo.oo", "oooo.ooo", "ooo.oooo", "oo.oooo.", "..oooooo", "..oooooo" }, 0, 8, -1);
@@ -223,7 +224,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job08_NothingFitsShowsResultAndRetryStartsANewGame()
+    public void NothingFitsShowsResultAndRetryStartsANewGame()
     {
         Start(r => r.bestScore = 50);
         OpenPlayInfo();
@@ -256,7 +257,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job09_ContinueClearsTheDensestSquareOrTimesOutToGameOver()
+    public void ContinueClearsTheDensestSquareOrTimesOutToGameOver()
     {
         OfferContinue();
         Tap("PlayOn");
@@ -275,7 +276,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job10_AMoveIsSavedAndANewStartResumesTheSameGame()
+    public void AMoveIsSavedAndANewStartResumesTheSameGame()
     {
         PlayerPrefs.SetString("DATA_SET", "B");   // set A's scripted sets are not part of the save
         Start();
@@ -300,7 +301,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job11_TutorialFourStepsByTouchThenARealGame()
+    public void TutorialFourStepsByTouchThenARealGame()
     {
         Start(tutorialCleared: false);
         foreach (int tile in new[] { 29, 34, 21 })
@@ -322,7 +323,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job20_AppPauseMidDragPutsTheBlockBack()
+    public void AppPauseMidDragPutsTheBlockBack()
     {
         Start();
         Block b = Tray(0);
@@ -332,7 +333,7 @@ public class JobTests : GameTest
         Engine.ApplicationPause(true);
         Engine.Run(0.5f);
         Assert.True(Near(seat, b.transform.position));
-        Assert.Equal(0.5f, b.transform.localScale.x, 2);
+        Assert.Equal(HexaConst.BLOCK_GEN_SIZE.x, b.transform.localScale.x, 2);
         Engine.ApplicationPause(false);
         Release(to);
         Assert.Equal(new string('.', 64), Board);

@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using T = HexaConst.BLOCK_TYPE;
 
-// The rules the jobs rest on, related cases grouped, through the scene the start builds.
+// The rules the game rests on, related cases grouped, through the scene the start builds.
 public class RuleTests : GameTest
 {
     // Board state entries are {type, colour, hasBlock, hasStar}; type 1 BASIC, 2 DISABLE.
