@@ -42,7 +42,7 @@ public class NewBestScore : BMRecycler
             BMPool.Abandon(gameObject);
         });
         // After a two-second hold, grows to 1.4 times the scale while fading out.
-        sequence.Insert(2f, HOTween.To(image.transform, 0.40000004f, parms));
+        sequence.Insert(2f, HOTween.To(image.transform, 0.4f, parms));
         
         var c = image.color;
         parms = new TweenParms()
@@ -55,7 +55,7 @@ public class NewBestScore : BMRecycler
                 BMPool.Abandon(gameObject);
                 hexa.ShowNewBest();
             });
-        sequence.Insert(2f, HOTween.To(image, 0.40000004f, parms));
+        sequence.Insert(2f, HOTween.To(image, 0.4f, parms));
         sequence.Play();
     }
 }

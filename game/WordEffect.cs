@@ -4,7 +4,7 @@ using Holoville.HOTween;
 public class WordEffect : BMRecycler {
 
 	const float ANIMATION_SEC = 0.5f;
-	const float ANIMATION_SEC2 = 0.40000004f;
+	const float ANIMATION_SEC2 = 0.4f;
 
 	public tk2dSprite image;
 
