@@ -247,9 +247,8 @@ public class BoardTile : BMRecycler
         // The fade starts from the zero alpha set by InActiveGrayTile and rises to full over 0.8
         // seconds.
         gray.gameObject.SetActive(true);
-        var propColor = Color.white;
         var parms = new TweenParms()
-            .Prop("color", propColor)
+            .Prop("color", Color.white)
             .Ease(EaseType.Linear)
             ;
         HOTween.To(gray, 0.8f, parms);

@@ -236,8 +236,8 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene
     }
 
     /// <summary>
-    /// Toggles between data sets A and B. Any other postfix leaves nextPostfix empty, which is then set,
-    /// reloaded and stored as is.
+    /// Toggles between data sets A and B. Any other postfix leaves nextPostfix empty, which is then
+    /// set, reloaded and stored as is.
     /// </summary>
     private void OnClickDataSet()
     {

@@ -8,7 +8,7 @@ namespace Holoville.HOTween
 {
     public interface IHOTweenComponent { }
 
-    // Shared clock: position p runs from 0 over loops * duration; cycles restart or yoyo.
+    // Shared clock: position t runs from 0 over loops * duration; cycles restart or yoyo.
     public abstract class ABSTweenComponent : IHOTweenComponent
     {
         internal string id;
