@@ -82,8 +82,8 @@ public class ResultPopupHandler : MonoBehaviour, IPopupWnd
         {            
             Debug.Log("Fail to Build Texture2D");
         }
-
-        BMCommon.BMTool.ConvertToNonTransparent(texture2d);
+        else
+            BMCommon.BMTool.ConvertToNonTransparent(texture2d);
 
         string subject = "Block Puzzle!";
         string body = string.Empty;
